@@ -1,0 +1,125 @@
+using System;
+
+using Cysania.FileSystem;
+using Cysania.Security.AuthenthicationRoles;
+using Cysania.Customization;
+using Cysania.Custom;
+using Cysania.Custom.Core;
+
+
+namespace Cysania.Security.Permissions
+{
+    [Serializable]
+    public class PermissionInfo : CustomBase
+    {
+        private int _PermissionID;
+        private string _Path;
+        private string _OldPath;
+        private string _RoleName;
+        private CustomPropertyCollection _Properties;
+
+        /// <summary>
+        /// ID
+        /// </summary>
+        public int PermissionID
+        {
+            get
+            {
+                return _PermissionID;
+            }
+            set
+            {
+                _PermissionID = value;
+            }
+        }
+
+        /// <summary>
+        /// 权限作用路径
+        /// </summary>
+        public string Path
+        {
+            get
+            {
+                return _Path;
+            }
+            set
+            {
+                // The first value set is kept as OldPath, so later changes are compared against
+                // the original path. This repeats whenever _Path is still empty.
+                if (string.IsNullOrEmpty(_Path))
+                    _OldPath = Cysania.FileSystem.Path.CheckRepairPath(value);
+                _Path = Cysania.FileSystem.Path.CheckRepairPath(value);
+            }
+        }
+
+        protected internal string OldPath
+        {
+            get
+            {
+                return _OldPath;
+            }
+        }
+
+        /// <summary>
+        /// 用户角色名称
+        /// </summary>
+        public string RoleName
+        {
+            get
+            {
+                return _RoleName;
+            }
+            set
+            {
+                _RoleName = value;
+            }
+        }
+
+        /// <summary>
+        /// 权限对象
+        /// </summary>
+        public override Cysania.Custom.CustomPropertyCollection Properties
+        {
+            get
+            {
+                if (_Properties == null)
+                {
+                    // Loaded lazily from the current path and then kept. A later change to Path
+                    // does not reload the properties.
+                    _Properties = PermissionCustomPermissionController.Instance().GetCustomProperties(_Path);
+                }
+                return _Properties;            
+            }
+        }
+
+        /// <summary>
+        /// 检查权限
+        /// </summary>
+        /// <param name="permissionName">权限名称</param>
+        public AccessControlEntry AccessCheck(string permissionName)
+        {
+            AccessControlEntry access = AccessControlEntry.NotSet;
+            // Throws if the property is null or if its text is not the name or number of an
+            // AccessControlEntry. The initial NotSet is always overwritten.
+            access = (AccessControlEntry)Enum.Parse(typeof(AccessControlEntry), GetPropertyValue(permissionName).ToString());
+            return access;
+        }
+
+        /// <summary>
+        /// 为指定的权限设置指定用户
+        /// </summary>
+        /// <param name="permissionName">权限</param>
+        /// <param name="access">访问控制范围</param>
+        public void SetPermission(string permissionName, AccessControlEntry access)
+        {
+            base.SetPropertyValue(permissionName, access.ToString());
+        }
+
+        public void SetPropertyValue(string permissionName, object access)
+        {
+            // access must be an AccessControlEntry or a matching boxed integral value, or the cast
+            // throws InvalidCastException. The value is stored as its name.
+            base.SetPropertyValue(permissionName, ((AccessControlEntry)access).ToString());
+        }
+    }
+}
