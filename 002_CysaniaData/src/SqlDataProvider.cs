@@ -10,7 +10,6 @@ using System.Configuration;
 using Cysania.Framework.Providers;
 using Cysania.FileSystem;
 using Cysania.Security;
-using Cysania.Data.Indexer;
 using Cysania.Custom;
 using Cysania.Polls;
 using Cysania.Rates;

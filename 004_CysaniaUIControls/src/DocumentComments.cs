@@ -3,7 +3,6 @@ using System.Web.Security;
 using Cysania.FileSystem;
 using System.ComponentModel;
 using System.Web.UI.WebControls;
-using Cysania.PromptBox;
 
 namespace Cysania.UI.Controls
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Web.Security;
 using Cysania.FileSystem;
-using Cysania.PromptBox;
 using System.ComponentModel;
 using System.Web.UI.WebControls;
 

@@ -3,7 +3,6 @@ using System.Web;
 using System.Collections;
 using System.Web.Caching;
 using System.Text.RegularExpressions;
-using Cysania.Configuration;
 
 namespace Cysania.Caching
 {
@@ -143,6 +142,19 @@ namespace Cysania.Caching
             IDictionaryEnumerator cacheEnum = _cache.GetEnumerator();
             while (cacheEnum.MoveNext())
                 _cache.Remove(cacheEnum.Key.ToString());
+        }
+
+        private static DateTime _lastPurge = DateTime.Now;
+
+        /// <summary>
+        /// 清空缓存，距上次清空（或程序启动）满 hours 小时才执行。
+        /// </summary>
+        /// <param name="hours">清空间隔（小时）</param>
+        public static void PurgeCache(int hours)
+        {
+            if (DateTime.Now < _lastPurge.AddHours(hours)) return;
+            _lastPurge = DateTime.Now;
+            Clear();
         }
     }
 }

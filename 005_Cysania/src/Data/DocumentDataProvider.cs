@@ -3,7 +3,6 @@ using System.Data;
 using Cysania.FileSystem;
 using Cysania.Framework;
 using Cysania.Custom;
-using Cysania.Custom.Configuration;
 
 namespace Cysania.Data
 {

@@ -6,7 +6,6 @@ using System.Collections.Specialized;
 using Cysania;
 using Cysania.Caching;
 using Cysania.Custom;
-using Cysania.Globalization;
 using Cysania.IndexEngine;
 using Cysania.Framework.Jobs;
 using Cysania.Security;

@@ -10,9 +10,7 @@ namespace Cysania.FileSystem
 	using Cysania.Framework.Jobs;
 	using Cysania.IndexEngine;
 	using Cysania.Resources;
-	using Cysania.Security.Authorization;
 	using Cysania.Security.Permissions;
-	using Cysania.Threading;
 	using Cysania.Custom;
     	
 	/// <summary>
@@ -476,7 +474,7 @@ namespace Cysania.FileSystem
 
 					Type t = Type.GetType(cxType.Value);
 
-					if(t.GetInterface(typeof(IIndex).AssemblyQualifiedName) != null)
+					if(t.GetInterface(typeof(IIndex).FullName) != null)
 					{
 						string fileName = IndexManager.GetIndexFilePath(cxPath.Value) + "\\segments" ;
 

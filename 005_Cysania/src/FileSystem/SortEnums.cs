@@ -93,7 +93,12 @@ namespace Cysania.FileSystem
 		/// <summary>
 		/// Sored by number of document ratings
 		/// </summary>
-		TotalRatings
+		TotalRatings,
+
+		/// <summary>
+		/// Sorted by document display order
+		/// </summary>
+		DisplayOrder
 	}
 	#endregion
 }

@@ -3,7 +3,6 @@ using System.Text;
 
 using Cysania.Data;
 using Cysania.Caching;
-using Cysania.Configuration;
 using Cysania.Resources;
 using Cysania.Security;
 

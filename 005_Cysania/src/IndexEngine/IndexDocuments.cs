@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using Lucene.Net.Documents;
+using Document = Lucene.Net.Documents.Document;
 using Cysania.FileSystem;
 using Cysania.Data;
 

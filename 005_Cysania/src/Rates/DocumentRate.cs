@@ -1,7 +1,6 @@
 using System;
 
 using Cysania.Custom;
-using Cysania.Configuration;
 
 namespace Cysania.Rates
 {

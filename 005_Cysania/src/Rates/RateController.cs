@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using Cysania.Configuration;
 using Cysania.Caching;
 using Cysania.Data;
 using Cysania.FileSystem;
-using Cysania.Security.AuthenthicationRoles;
 using Cysania.Resources;
 
 namespace Cysania.Rates

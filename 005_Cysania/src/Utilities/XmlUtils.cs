@@ -40,5 +40,18 @@ namespace Cysania.Utilities
 
             return serializedValue;
         }
+
+        /// <summary>
+        /// 把 Serialize 得到的XML字符串还原为指定类型的对象；null 得到 null。
+        /// </summary>
+        public static object Deserialize(string xml, Type type)
+        {
+            if (xml == null)
+                return null;
+            using (StringReader reader = new StringReader(xml))
+            {
+                return new XmlSerializer(type).Deserialize(reader);
+            }
+        }
     }
 }

@@ -1,10 +1,7 @@
 using System;
 
 using Cysania.FileSystem;
-using Cysania.Security.AuthenthicationRoles;
-using Cysania.Customization;
 using Cysania.Custom;
-using Cysania.Custom.Core;
 
 
 namespace Cysania.Security.Permissions

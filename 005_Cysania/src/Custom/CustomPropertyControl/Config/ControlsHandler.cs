@@ -24,7 +24,7 @@ namespace Cysania.Custom.CustomPropertyControl.Config
 
 			// A new configuration object is built each time the section is read, starting empty;
 			// add, remove and clear are applied in the order they appear.
-			ControlConfiguration obj = new ControlConfiguration();
+			CustomPropertyControl.ControlConfiguration obj = new CustomPropertyControl.ControlConfiguration();
 			obj.LoadValuesFromConfigurationXml(section);
 			return obj;
 		}
