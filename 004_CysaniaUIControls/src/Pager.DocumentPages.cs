@@ -161,8 +161,8 @@ namespace Cysania.UI.Controls
 				// throws.
 				if(this.Parent.FindControl(this.PagerID) == null) throw new Exception("指定的分页控件不存在；");
 				pc = (IPagedControl)this.Parent.FindControl(this.PagerID);
-				// This index is one below SelectIndex, so the first page gives the pager -1.
-				pc.PageIndex = this.SelectIndex - 1;
+				// Both count from 0, so the pager marks the page being shown.
+				pc.PageIndex = this.SelectIndex;
 				// With one page per pager page, TotalRecords equals the page count.
 				pc.PageSize = 1;
 				pc.TotalRecords = pages.Count;

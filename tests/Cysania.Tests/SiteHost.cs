@@ -56,9 +56,9 @@ public class SiteHost : IDisposable
     }
 
     /// <summary>Runs a request through the site's pipeline; returns the status and the body.</summary>
-    public string Get(string page, string query = "")
+    public string Get(string page, string query = "", string post = null)
     {
-        return runner.Get(page, query);
+        return runner.Get(page, query, post);
     }
 
     public void Dispose() { }
@@ -76,8 +76,7 @@ public class Runner : MarshalByRefObject
         try
         {
             HttpContext.Current = new HttpContext(new SimpleWorkerRequest("default.aspx", "", new StringWriter()));
-            HttpContext.Current.User = new System.Security.Principal.GenericPrincipal(
-                new System.Security.Principal.GenericIdentity(user), new string[0]);
+            HttpContext.Current.User = new System.Web.Security.RolePrincipal(new System.Security.Principal.GenericIdentity(user));
             Cysania.Context.Create(HttpContext.Current);
             action();
             return null;
@@ -92,10 +91,11 @@ public class Runner : MarshalByRefObject
         }
     }
 
-    public string Get(string page, string query)
+    public string Get(string page, string query, string post)
     {
         StringWriter writer = new StringWriter();
         Request request = new Request(page, query, writer);
+        if (post != null) request.Body = System.Text.Encoding.UTF8.GetBytes(post);
         HttpRuntime.ProcessRequest(request);
         request.Done.WaitOne(TimeSpan.FromSeconds(60));
         return request.Status + "\n" + writer;
@@ -105,8 +105,30 @@ public class Runner : MarshalByRefObject
     {
         public readonly ManualResetEvent Done = new ManualResetEvent(false);
         public int Status;
-        public Request(string page, string query, TextWriter output) : base(page, query, output) { }
+        public byte[] Body;
+        readonly string url;
+        readonly TextWriter output;
+        string GetPage() { return url.Split('?')[0].Substring(1); }
+        public Request(string page, string query, TextWriter output) : base(page, query, output) { this.output = output; url = "/" + page + (query.Length > 0 ? "?" + query : ""); }
+        public override string GetUriPath() { return "/" + GetPage(); }
+        public override string GetRawUrl() { return url; }
+        public override string GetFilePath() { return "/" + GetPage(); }
+        public override string GetPathInfo() { return ""; }
         public override void SendStatus(int statusCode, string statusDescription) { Status = statusCode; base.SendStatus(statusCode, statusDescription); }
+        public override void SendResponseFromFile(string filename, long offset, long length)
+        {
+            byte[] bytes = File.ReadAllBytes(filename);
+            output.Write(System.Text.Encoding.UTF8.GetString(bytes, (int)offset, length < 0 ? bytes.Length - (int)offset : (int)length));
+        }
+        public override string GetHttpVerbName() { return Body == null ? "GET" : "POST"; }
+        public override byte[] GetPreloadedEntityBody() { return Body; }
+        public override bool IsEntireEntityBodyIsPreloaded() { return Body != null; }
+        public override string GetKnownRequestHeader(int index)
+        {
+            if (Body != null && index == HeaderContentType) return "application/x-www-form-urlencoded";
+            if (Body != null && index == HeaderContentLength) return Body.Length.ToString();
+            return base.GetKnownRequestHeader(index);
+        }
         public override void EndOfRequest() { base.EndOfRequest(); Done.Set(); }
     }
 }

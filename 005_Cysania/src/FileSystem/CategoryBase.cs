@@ -31,8 +31,6 @@ namespace Cysania.FileSystem
         private DateTime _CreationDate = DateTime.Now;
         private DateTime _UpdateDate = DateTime.Now;
         private Category _ParentCategory = null;
-        private CustomPropertyCollection _Properties = null;
-        private PermissionCollection _Permissions = null;
 
         public CategoryBase()
         {
@@ -151,14 +149,11 @@ namespace Cysania.FileSystem
         {
             get
             {
-                if (_Properties == null)
-                {
-                    CategoryCustomPropertyController controller = new CategoryCustomPropertyController();
-                    // This reads the _Path field rather than the property, so an unset path does
-                    // not raise PathNullityException here.
-                    _Properties = controller.GetCustomProperties(_Path);
-                }
-                return _Properties;
+                // Read on every access through the controller's cache, which its writes clear, so
+                // a cached section sees added properties. This reads the _Path field rather than
+                // the property, so an unset path does not raise PathNullityException here.
+                CategoryCustomPropertyController controller = new CategoryCustomPropertyController();
+                return controller.GetCustomProperties(_Path);
             }
         }
 
@@ -169,9 +164,9 @@ namespace Cysania.FileSystem
         {
             get
             {
-                // This is loaded once per instance, keyed by the path at first access.
-                if (_Permissions == null) _Permissions = PermissionController.GetPermissions(Path);
-                return _Permissions;
+                // Read through PermissionController's cache, which its writes clear, so a cached
+                // section sees permission changes.
+                return PermissionController.GetPermissions(Path);
             }
         }
 

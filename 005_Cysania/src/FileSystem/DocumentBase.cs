@@ -232,8 +232,6 @@ namespace Cysania.FileSystem
 			}
 		}
 
-		private CustomPropertyCollection _Properties = null;
-
 		/// <summary>
 		/// The custom properties of document
 		/// </summary>
@@ -241,16 +239,10 @@ namespace Cysania.FileSystem
 		{
 			get
 			{
-				if(_Properties == null)
-				{
-					string path = Path;
+				// Read on every access through the controller's cache, so a cached document sees added properties.
+				DocumentCustomPropertyController dcpc = new DocumentCustomPropertyController();
 
-					DocumentCustomPropertyController dcpc = new DocumentCustomPropertyController();
-
-					_Properties = dcpc.GetCustomProperties(path);
-				}
-
-				return _Properties;
+				return dcpc.GetCustomProperties(Path);
 			}
 		}
 

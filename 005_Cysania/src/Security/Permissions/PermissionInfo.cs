@@ -13,7 +13,6 @@ namespace Cysania.Security.Permissions
         private string _Path;
         private string _OldPath;
         private string _RoleName;
-        private CustomPropertyCollection _Properties;
 
         /// <summary>
         /// ID
@@ -79,13 +78,9 @@ namespace Cysania.Security.Permissions
         {
             get
             {
-                if (_Properties == null)
-                {
-                    // Loaded lazily from the current path and then kept. A later change to Path
-                    // does not reload the properties.
-                    _Properties = PermissionCustomPermissionController.Instance().GetCustomProperties(_Path);
-                }
-                return _Properties;            
+                // Read on every access through the controller's cache, so a cached permission sees
+                // added permission names.
+                return PermissionCustomPermissionController.Instance().GetCustomProperties(_Path);
             }
         }
 

@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Web;
+using Cysania.FileSystem;
+using Xunit;
+
+/// <summary>The site's pages (jobs 1-6), requested through its own Web.config: modules, rewriting and handler.</summary>
+[Collection("site")]
+public class PagesTests
+{
+    readonly SiteHost host;
+    // The edit page makes the site's starting data (Everyone may read, /news/ with properties and types, an ad).
+    public PagesTests(SiteHost host) { this.host = host; host.Get("admin/edit.aspx", "path=/news/"); }
+
+    static string Field(string html, string name)
+    {
+        Match m = Regex.Match(html, "name=\"" + Regex.Escape(name) + "\"[^>]*value=\"([^\"]*)\"");
+        return HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[1].Value));
+    }
+
+    // Saves a document through the edit page, as a browser posts its form.
+    string Save(string path, string name, string subject, string author)
+    {
+        string form = host.Get("admin/edit.aspx", "path=" + path);
+        string authorBox = Regex.Match(form, "maxlength=\"64\" name=\"(props\\$[^\"]+)\"").Groups[1].Value;
+        Match region = Regex.Match(form, "name=\"(types\\$typeControl_\\d+)\"[^>]*>(?:(?!</select>)[\\s\\S])*?<option value=\"(\\d+)\">国内<");
+        string post = "__VIEWSTATE=" + Field(form, "__VIEWSTATE") + "&__EVENTVALIDATION=" + Field(form, "__EVENTVALIDATION")
+            + "&docName=" + name + "&subject=" + HttpUtility.UrlEncode(subject) + "&content=" + HttpUtility.UrlEncode("<p>正文</p>")
+            + "&" + HttpUtility.UrlEncode(authorBox) + "=" + HttpUtility.UrlEncode(author)
+            + "&props%24Published%24tbDateControl=01%2F02%2F2020&props%24Price%24tbNumericControl=12&props%24Image%24tbInsertFile="
+            + "&" + HttpUtility.UrlEncode(region.Groups[1].Value) + "=" + region.Groups[2].Value + "&ctl01=" + HttpUtility.UrlEncode("保存");
+        return host.Get("admin/edit.aspx", "path=" + path, post);
+    }
+
+    [Fact]
+    public void EditPageSavesDocumentWithPropertiesAndTypes()
+    {
+        Assert.StartsWith("302", Save("/news/", "saved", "保存的文档", "张三"));
+        host.Run("", () =>
+        {
+            Document d = DocumentController.GetDocument("/news/", "saved");
+            Assert.Equal("保存的文档", d.Subject);
+            Assert.Equal("张三", d.GetPropertyValue("Author"));
+            Assert.Equal(12.0, d.GetPropertyValue("Price"));
+            Assert.Equal(1, d.GetTypes().Count);
+            Assert.NotNull(d.GetTypes()["国内"]);
+        });
+    }
+
+    [Fact]
+    public void SectionPageListsPagesAndFiltersDocuments()
+    {
+        for (int i = 1; i <= 6; i++) Assert.StartsWith("302", Save("/news/list/", "item" + i, "文档" + i, "作者" + i));
+        string first = host.Get("news/list/default.aspx");
+        Assert.StartsWith("200", first);
+        Assert.Contains("文档6", first);
+        Assert.Contains("作者6", first);
+        Assert.Contains("[国内]", first);
+        Assert.DoesNotContain("文档1<", first);
+        Assert.Contains("default_2.aspx", first);
+        Assert.Contains("新闻", first);             // SiteMapPath
+        Assert.Contains("Cysania 新闻", first);     // AdRotator
+        string second = host.Get("news/list/default_2.aspx");
+        Assert.Contains("文档1<", second);
+        Assert.DoesNotContain("文档6", second);
+        Assert.Contains("list/", host.Get("news/default.aspx"));   // CategoriesRepeater
+    }
+
+    [Fact]
+    public void DocumentPageShowsPagesCommentsAndWritesStaticCopy()
+    {
+        Assert.StartsWith("302", Save("/news/", "paged", "分页文档", "李四"));
+        Assert.StartsWith("302", Save("/pages/news/paged/", "p2", "第二页", "李四"));
+        Assert.StartsWith("302", Save("/comments/news/paged/", "c1", "一条评论", "王五"));
+        string page = host.Get("news/paged.aspx");
+        Assert.StartsWith("200", page);
+        Assert.Contains("分页文档", page);
+        Assert.Contains("李四", page);
+        Assert.Contains("paged_pn_2.aspx", page);
+        Assert.Contains("一条评论", page);
+        Assert.Contains("第二页", host.Get("news/paged_pn_2.aspx"));
+
+        // enabledToStatic: the page was written to paged.html, which is served until it is older than its minutes.
+        string html = System.IO.Path.Combine(host.SiteDir, "news", "paged.html");
+        Assert.Contains("分页文档", File.ReadAllText(html));
+        File.WriteAllText(html, "static copy");
+        Assert.Contains("static copy", host.Get("news/paged.aspx"));
+        File.SetLastWriteTime(html, DateTime.Now.AddHours(-1));
+        Assert.Contains("分页文档", host.Get("news/paged.aspx"));
+    }
+
+    [Fact]
+    public void FrameworkExceptionShowsErrorPage()
+    {
+        string page = host.Get("nosuch/default.aspx");
+        Assert.Contains("class=\"error\"", page);
+        Assert.Contains("CategoryNotFoundException", page);
+    }
+
+    [Fact]
+    public void ViewIsCountedAndSavedByCounterJobOnSchedule()
+    {
+        Assert.StartsWith("302", Save("/news/", "viewed", "浏览的文档", "赵六"));
+        host.Get("document.aspx", "path=/news/&DocumentName=viewed");
+        // JobsModule started JobController; CounterJob runs every minute (site Web.config) and saves the view.
+        DateTime end = DateTime.Now.AddSeconds(150);
+        while (true)
+        {
+            try { host.Run("", () => Assert.Equal(1, Cysania.Data.DataProvider.Instance().GetDocument("/news/", "viewed").TotalViews)); return; }
+            catch (Exception) { if (DateTime.Now > end) throw; System.Threading.Thread.Sleep(5000); }
+        }
+    }
+}
