@@ -29,7 +29,9 @@ public class IndexTests
             b.Create();
             Users.Doc("/i7/sub/", "c", "apple tree");
             Users.Doc("/i7/", "d", "banana");
-            new IndexManager(new IndexDocuments()).BuildIndex("/i7/");
+            System.Xml.XmlDocument job = new System.Xml.XmlDocument();
+            job.LoadXml("<job type=\"Cysania.IndexEngine.IndexDocumentJob\" enabled=\"true\" path=\"/i7/\" />");
+            new IndexDocumentJob().Execute(job.DocumentElement);
 
             DocumentSet found = Find(0, false);
             Assert.Equal(3, found.TotalRecords);

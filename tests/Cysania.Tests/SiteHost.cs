@@ -61,7 +61,7 @@ public class SiteHost : IDisposable
         return runner.Get(page, query, post);
     }
 
-    public void Dispose() { }
+    public void Dispose() { Shell("bash", "stubs/SqlServer/run.sh stop .run/test-db"); }
 }
 
 [CollectionDefinition("site")]
