@@ -69,6 +69,14 @@ DELIMITER //
 -- Path helpers
 CREATE FUNCTION cx_IsCategory(p VARCHAR(256)) RETURNS TINYINT(1) READS SQL DATA
   RETURN EXISTS (SELECT 1 FROM cysania_Categories c WHERE c.Path = p)//
+-- NOW(3) at SQL Server's datetime precision (1/300 s), so that a date handed back through the
+-- SQL Server stand-in (as SQL Server hands it) is the stored one, to the millisecond.
+CREATE FUNCTION cx_Now() RETURNS DATETIME(3) NOT DETERMINISTIC NO SQL
+  RETURN NOW(3) - INTERVAL MICROSECOND(NOW(3)) MICROSECOND
+    + INTERVAL ROUND(ROUND(MICROSECOND(NOW(3)) DIV 1000 * 3 / 10) * 10 / 3) * 1000 MICROSECOND//
+-- A role of ASP.NET's role store (aspnet_Roles, the host's schema), of any application.
+CREATE FUNCTION cx_IsRole(r VARCHAR(256)) RETURNS TINYINT(1) READS SQL DATA
+  RETURN EXISTS (SELECT 1 FROM aspnet_Roles a WHERE LOWER(a.RoleName) = LOWER(r))//
 CREATE FUNCTION cx_ParentPath(p VARCHAR(256)) RETURNS VARCHAR(256) DETERMINISTIC
   RETURN IF(p = '/', '/', LEFT(p, CHAR_LENGTH(p) - 1 - CHAR_LENGTH(SUBSTRING_INDEX(LEFT(p, CHAR_LENGTH(p) - 1), '/', -1))))//
 CREATE PROCEDURE cx_RePath(IN op VARCHAR(256), IN np VARCHAR(256))
@@ -157,7 +165,7 @@ CREATE PROCEDURE cysania_Permission_AddPermission(IN RoleName VARCHAR(256), IN P
   IN PropertyValuesString LONGTEXT, IN PropertyValuesBinary LONGBLOB, OUT ReturnValue INT)
 BEGIN
   SET ReturnValue = IF(EXISTS (SELECT 1 FROM cysania_Permissions p WHERE p.Path = Path AND p.RoleName = RoleName), 1,
-    IF(cx_IsCategory(Path), 0, 2));
+    IF(NOT cx_IsCategory(Path), 2, IF(cx_IsRole(RoleName), 0, 3)));
   IF ReturnValue = 0 THEN
     INSERT INTO cysania_Permissions (RoleName, Path, PropertyNames, PropertyValuesString, PropertyValuesBinary)
     VALUES (RoleName, Path, PropertyNames, PropertyValuesString, COALESCE(PropertyValuesBinary, ''));
@@ -169,7 +177,7 @@ CREATE PROCEDURE cysania_Permission_UpdatePermission(IN PermissionID INT, IN Rol
   IN PropertyNames LONGTEXT, IN PropertyValuesString LONGTEXT, IN PropertyValuesBinary LONGBLOB, OUT ReturnValue INT)
 BEGIN
   SET ReturnValue = IF(EXISTS (SELECT 1 FROM cysania_Permissions p WHERE p.Path = Path AND p.RoleName = RoleName
-    AND p.PermissionID <> PermissionID), 1, IF(cx_IsCategory(Path), 0, 2));
+    AND p.PermissionID <> PermissionID), 1, IF(NOT cx_IsCategory(Path), 2, IF(cx_IsRole(RoleName), 0, 3)));
   IF ReturnValue = 0 THEN
     UPDATE cysania_Permissions p SET p.RoleName = RoleName, p.Path = Path, p.PropertyNames = PropertyNames,
       p.PropertyValuesString = PropertyValuesString, p.PropertyValuesBinary = COALESCE(PropertyValuesBinary, '')
@@ -285,7 +293,7 @@ BEGIN
   IF ReturnValue = 0 THEN
     SET CategoryID = UUID();
     INSERT INTO cysania_Categories (CategoryID, Name, Path, CreationDate, UpdateDate, PropertyNames, PropertyValuesString, PropertyValuesBinary)
-    VALUES (CategoryID, Name, Path, NOW(3), NOW(3), PropertyNames, PropertyValuesString, COALESCE(PropertyValuesBinary, ''));
+    VALUES (CategoryID, Name, Path, cx_Now(), cx_Now(), PropertyNames, PropertyValuesString, COALESCE(PropertyValuesBinary, ''));
   END IF;
 END//
 CREATE PROCEDURE cysania_Category_DeleteCategory(IN Path VARCHAR(256))
@@ -298,7 +306,7 @@ BEGIN
     OR (LEFT(Path, CHAR_LENGTH(o)) = o AND Path <> o), 1, IF(cx_IsCategory(cx_ParentPath(Path)), 0, 2));
   IF ReturnValue = 0 THEN
     IF BINARY Path <> o THEN CALL cx_RePath(o, Path); END IF;
-    UPDATE cysania_Categories c SET c.Name = Name, c.UpdateDate = NOW(3), c.PropertyNames = PropertyNames,
+    UPDATE cysania_Categories c SET c.Name = Name, c.UpdateDate = cx_Now(), c.PropertyNames = PropertyNames,
       c.PropertyValuesString = PropertyValuesString, c.PropertyValuesBinary = COALESCE(PropertyValuesBinary, '')
     WHERE c.CategoryID = CategoryID;
   END IF;
@@ -346,7 +354,7 @@ BEGIN
     SET DocumentID = UUID();
     INSERT INTO cysania_Documents (DocumentID, Path, Name, Subject, Content, UserName, CreationDate, UpdateDate, PropertyNames,
       PropertyValuesString, PropertyValuesBinary)
-    VALUES (DocumentID, Path, Name, Subject, Content, UserName, NOW(3), NOW(3), PropertyNames, PropertyValuesString,
+    VALUES (DocumentID, Path, Name, Subject, Content, UserName, cx_Now(), cx_Now(), PropertyNames, PropertyValuesString,
       COALESCE(PropertyValuesBinary, ''));
   END IF;
 END//
@@ -359,7 +367,7 @@ BEGIN
   SET ReturnValue = IF(NOT cx_IsCategory(Path), 1, IF(EXISTS (SELECT 1 FROM cysania_Documents d WHERE d.DocumentID = DocumentID), 0, -1));
   IF ReturnValue = 0 THEN
     UPDATE cysania_Documents d SET d.UserName = UserName, d.Name = Name, d.Path = Path, d.Subject = Subject, d.Content = Content,
-      d.UpdateDate = NOW(3), d.PropertyNames = PropertyNames, d.PropertyValuesString = PropertyValuesString,
+      d.UpdateDate = cx_Now(), d.PropertyNames = PropertyNames, d.PropertyValuesString = PropertyValuesString,
       d.PropertyValuesBinary = COALESCE(PropertyValuesBinary, '')
     WHERE d.DocumentID = DocumentID;
   END IF;

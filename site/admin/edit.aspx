@@ -1,5 +1,6 @@
 <%@ Page Language="C#" ValidateRequest="false" %>
 <%@ Import Namespace="System.Security.Principal" %>
+<%@ Import Namespace="System.Web.Security" %>
 <%@ Import Namespace="Cysania.FileSystem" %>
 <%@ Import Namespace="Cysania.Custom" %>
 <%@ Import Namespace="Cysania.Custom.CustomPropertyControl" %>
@@ -19,6 +20,10 @@
         path = Cysania.FileSystem.Path.CheckRepairPath(Request.QueryString["path"] ?? "/news/");
         name = Request.QueryString["DocumentName"];
         if (!CategoryController.Exists(path)) CategoryController.CreateDirectory(path);
+        // A missing document shows the framework's error page (admin/error.html), as on document.aspx.
+        if (name != null && DocumentController.GetDocument(path, name) == null)
+            throw new Cysania.Rates.DocumentNotFoundException(string.Format(
+                Cysania.Resources.Exceptions.ResourceManager.GetString("Document_not_found"), path + name));
         props.Path = types.Path = path;
         props.Name = types.Name = name;
         base.OnInit(e);
@@ -52,9 +57,15 @@
     }
 
     // First run: anonymous reading through Everyone at "/", a section /news/ with document
-    // properties, their editors and types, and an ad slot /ads/top/ with one ad.
+    // properties, their editors and types, an ad slot /ads/top/ with one ad, and the relation
+    // sections /pages and /comments, whose documents follow a moved, renamed or deleted document.
     void Setup()
     {
+        // A permission is granted only to a role of the role store, which may hold it already.
+        try { Roles.CreateRole(RoleController.Everyone); }
+        catch (System.Configuration.Provider.ProviderException) { }
+        CategoryController.AddRelationship(CategoryController.SystemRootPath, "/pages");
+        CategoryController.AddRelationship(CategoryController.SystemRootPath, "/comments");
         PermissionInfo everyone = new PermissionInfo();
         everyone.Path = "/";
         everyone.RoleName = RoleController.Everyone;

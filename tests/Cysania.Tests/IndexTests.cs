@@ -51,6 +51,16 @@ public class IndexTests
 
             Search.Delete("/i7/", "/i7/sub/");
             Assert.Equal(2, Find(0, false).TotalRecords);
+
+            // A run adds only what changed since the last: the newest document is not added again
+            // (its date must come back as stored, which fails for some milliseconds, so ten of them).
+            for (int i = 1; i <= 10; i++)
+            {
+                Users.Doc("/i7/", "k" + i, "kiwi");
+                new IndexManager(new IndexDocuments()).BuildIndex("/i7/");
+                new IndexManager(new IndexDocuments()).BuildIndex("/i7/");
+                Assert.Equal(i, Search.SearchDocuments("/i7/", 0, 20, new PrefixQuery(new Term("subject", "kiwi")), null, false).TotalRecords);
+            }
         });
     }
 }

@@ -13,11 +13,13 @@ public class PagesTests
     // The edit page makes the site's starting data (Everyone may read, /news/ with properties and types, an ad).
     public PagesTests(SiteHost host) { this.host = host; host.Get("admin/edit.aspx", "path=/news/"); }
 
-    static string Field(string html, string name)
+    static string Value(string html, string name)
     {
         Match m = Regex.Match(html, "name=\"" + Regex.Escape(name) + "\"[^>]*value=\"([^\"]*)\"");
-        return HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[1].Value));
+        return HttpUtility.HtmlDecode(m.Groups[1].Value);
     }
+
+    static string Field(string html, string name) { return HttpUtility.UrlEncode(Value(html, name)); }
 
     // Saves a document through the edit page, as a browser posts its form.
     string Save(string path, string name, string subject, string author)
@@ -88,6 +90,14 @@ public class PagesTests
         Assert.Contains("static copy", host.Get("news/paged.aspx"));
         File.SetLastWriteTime(html, DateTime.Now.AddHours(-1));
         Assert.Contains("分页文档", host.Get("news/paged.aspx"));
+
+        // The site's first run related /pages and /comments to every section: they follow the document.
+        host.Run("admin", () =>
+        {
+            DocumentController.Delete("/news/", "paged");
+            Assert.Null(CategoryController.GetCategory("/pages/news/paged/"));
+            Assert.Null(CategoryController.GetCategory("/comments/news/paged/"));
+        });
     }
 
     [Fact]
@@ -96,6 +106,32 @@ public class PagesTests
         string page = host.Get("nosuch/default.aspx");
         Assert.Contains("class=\"error\"", page);
         Assert.Contains("CategoryNotFoundException", page);
+        Assert.Contains("DocumentNotFoundException", host.Get("admin/edit.aspx", "path=/news/&DocumentName=nosuch"));
+    }
+
+    // Posts a file to the file explorer page that the insert-file buttons open, as a browser posts its form.
+    string Upload(string query, string fileName)
+    {
+        string page = "HtmlEditorProviders/FileExplorer/FileManage.aspx", form = host.Get(page, query);
+        string button = Regex.Match(form, "type=\"submit\" name=\"([^\"]+)\"").Groups[1].Value, b = "----cysania";
+        string post = "";
+        foreach (string name in new[] { "__VIEWSTATE", "__EVENTVALIDATION", button })
+            post += "--" + b + "\r\nContent-Disposition: form-data; name=\"" + name + "\"\r\n\r\n" + (name == button ? "上传" : Value(form, name)) + "\r\n";
+        post += "--" + b + "\r\nContent-Disposition: form-data; name=\"file\"; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\nGIF89a\r\n--" + b + "--\r\n";
+        return host.Get(page, query, post, "multipart/form-data; boundary=" + b);
+    }
+
+    [Fact]
+    public void FileManagePageUploadsAllowedFilesAndListsThem()
+    {
+        string query = "manageName=image&openerControlID=props_Image_tbInsertFile";
+        Assert.Contains("已上传 a.png", Upload(query, "a.png"));
+        Assert.Contains("不允许上传此类文件：b.aspx", Upload(query, "b.aspx"));
+        string list = host.Get("HtmlEditorProviders/FileExplorer/FileManage.aspx", query);
+        Assert.Contains("href=\"/upload/image/a.png\"", list);
+        Assert.Contains("props_Image_tbInsertFile", list);
+        Assert.DoesNotContain("b.aspx", list);
+        Assert.True(File.Exists(System.IO.Path.Combine(host.SiteDir, "upload", "image", "a.png")));
     }
 
     [Fact]

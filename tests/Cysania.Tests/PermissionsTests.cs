@@ -35,6 +35,7 @@ public class PermissionsTests
             Allow("/p13/", "Everyone", PermissionController.ListDocuments, PermissionController.ReadDocument);
             Allow("/p13/", "editors", PermissionController.CreateDocument, PermissionController.EditDocument, PermissionController.ReadDocument);
             Assert.Throws<Exception>(() => Allow("/p13/", "Everyone", PermissionController.ListDocuments));
+            Assert.Contains("角色 nobody 不存在", Assert.Throws<Exception>(() => Allow("/p13/", "nobody", PermissionController.ReadDocument)).Message);
         });
         host.Run("", () =>
         {

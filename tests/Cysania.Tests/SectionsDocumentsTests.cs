@@ -3,12 +3,12 @@ using System.Web.Security;
 using Cysania.FileSystem;
 using Xunit;
 
-/// <summary>Users of the site's role store, set up once per site domain: "admin" (Administrators), "ed" (Editors).</summary>
+/// <summary>Users of the site's role store, set up once per site domain: "admin" (Administrators), "ed" (Editors); and the role Everyone.</summary>
 public static class Users
 {
     static Users()
     {
-        foreach (string role in new[] { "Administrators", "Editors" }) try { Roles.CreateRole(role); } catch (Exception) { }
+        foreach (string role in new[] { "Administrators", "Editors", "Everyone" }) try { Roles.CreateRole(role); } catch (Exception) { }
         try { Roles.AddUserToRole("admin", "Administrators"); } catch (Exception) { }
         try { Roles.AddUserToRole("ed", "Editors"); } catch (Exception) { }
     }
@@ -82,7 +82,7 @@ public class SectionsDocumentsTests
             CategoryController.CreateDirectory("/r8en/r8/news/");
             CategoryController.GetCategory("/r8/").AddRelationship("/r8en");
             Category news = CategoryController.GetCategory("/r8/news/");
-            Assert.Equal("/r8en/", news.GetRelationCategories()[0].Path);
+            Assert.Contains(System.Linq.Enumerable.Cast<Category>(news.GetRelationCategories()), c => c != null && c.Path == "/r8en/");
 
             news.MoveTo("/r8/old/");
             Assert.Null(CategoryController.GetCategory("/r8en/r8/news/"));

@@ -56,9 +56,9 @@ public class SiteHost : IDisposable
     }
 
     /// <summary>Runs a request through the site's pipeline; returns the status and the body.</summary>
-    public string Get(string page, string query = "", string post = null)
+    public string Get(string page, string query = "", string post = null, string contentType = "application/x-www-form-urlencoded")
     {
-        return runner.Get(page, query, post);
+        return runner.Get(page, query, post, contentType);
     }
 
     public void Dispose() { Shell("bash", "stubs/SqlServer/run.sh stop .run/test-db"); }
@@ -91,11 +91,12 @@ public class Runner : MarshalByRefObject
         }
     }
 
-    public string Get(string page, string query, string post)
+    public string Get(string page, string query, string post, string contentType)
     {
         StringWriter writer = new StringWriter();
         Request request = new Request(page, query, writer);
         if (post != null) request.Body = System.Text.Encoding.UTF8.GetBytes(post);
+        request.ContentType = contentType;
         HttpRuntime.ProcessRequest(request);
         request.Done.WaitOne(TimeSpan.FromSeconds(60));
         return request.Status + "\n" + writer;
@@ -106,6 +107,7 @@ public class Runner : MarshalByRefObject
         public readonly ManualResetEvent Done = new ManualResetEvent(false);
         public int Status;
         public byte[] Body;
+        public string ContentType;
         readonly string url;
         readonly TextWriter output;
         string GetPage() { return url.Split('?')[0].Substring(1); }
@@ -125,7 +127,7 @@ public class Runner : MarshalByRefObject
         public override bool IsEntireEntityBodyIsPreloaded() { return Body != null; }
         public override string GetKnownRequestHeader(int index)
         {
-            if (Body != null && index == HeaderContentType) return "application/x-www-form-urlencoded";
+            if (Body != null && index == HeaderContentType) return ContentType;
             if (Body != null && index == HeaderContentLength) return Body.Length.ToString();
             return base.GetKnownRequestHeader(index);
         }

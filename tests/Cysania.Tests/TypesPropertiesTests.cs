@@ -86,6 +86,19 @@ public class TypesPropertiesTests
             Assert.Equal("无", CategoryController.GetCategory("/c11/").GetPropertyValue("Footer"));
             docs.AddCustomProperty(new CustomProperty { Name = "Extra", Path = "/c11/", PropertyType = typeof(string), SerializeAs = CustomSerializeAs.String, DefaultValue = "无" });
             Assert.Equal("无", DocumentController.GetDocument("/c11/", "d").GetPropertyValue("Extra"));
+
+            // With no default, a typed property gives its type's default, also once saved (When is kept as Xml).
+            docs.AddCustomProperty(new CustomProperty { Name = "Count", Path = "/c11/", PropertyType = typeof(int) });
+            docs.AddCustomProperty(new CustomProperty { Name = "When", Path = "/c11/", PropertyType = typeof(DateTime) });
+            d = DocumentController.GetDocument("/c11/", "d");
+            Assert.Equal(0, d.GetPropertyValue("Count"));
+            d.Update();
+            Assert.Equal(DateTime.MinValue, DocumentController.GetDocument("/c11/", "d").GetPropertyValue("When"));
+
+            // Edits go into a copy of the values (as DocumentCustomPropertyControlsStage.Values makes it), not the cached document.
+            CustomPropertyValueCollection edited = (CustomPropertyValueCollection)DocumentController.GetDocument("/c11/", "d").PropertyValues.Clone();
+            edited["Author"].PropertyValue = "李四";
+            Assert.Equal("张三", DocumentController.GetDocument("/c11/", "d").GetPropertyValue("Author"));
         });
     }
 

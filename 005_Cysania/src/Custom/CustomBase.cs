@@ -73,8 +73,8 @@ namespace Cysania.Custom
             CustomPropertyValue PropVal = _PropertyValues[propertyName];
             if (PropVal == null)
             {
-                // An unset property returns the definition's DefaultValue, which may be null.
-                return Properties[propertyName].DefaultValue;
+                // An unset property returns the definition's DefaultValue, read as a value of its type.
+                return new CustomPropertyValue(Prop).PropertyValue;
             }
             return PropVal.PropertyValue;
         }

@@ -73,9 +73,12 @@ namespace Cysania.Custom
 					else
 					{
 						object defaultValue = _Property.DefaultValue;
-						// A stored default is text; it is read like a stored value of a non-string type.
-						if (defaultValue is string && ((string)defaultValue).Length > 0 && _Property.PropertyType != typeof(string))
-							defaultValue = Deserialize(defaultValue);
+						// A stored default is text; it is read like a stored value of a non-string type,
+						// and an empty one gives that type's default (0, false, DateTime.MinValue, null).
+						Type type = _Property.PropertyType;
+						if (defaultValue is string && type != typeof(string))
+							defaultValue = ((string)defaultValue).Length > 0 ? Deserialize(defaultValue)
+								: (type.IsValueType ? Activator.CreateInstance(type) : null);
 						_PropertyValue = defaultValue;
 						_UsingDefaultValue = true;
 					}
@@ -90,6 +93,14 @@ namespace Cysania.Custom
 				_Deserialized = true;
 				_UsingDefaultValue = false;
 			}
+		}
+
+		/// <summary>
+		/// A copy of this value that can be edited without changing this one.
+		/// </summary>
+		internal CustomPropertyValue Clone()
+		{
+			return (CustomPropertyValue)MemberwiseClone();
 		}
 
 		/// <summary>

@@ -18,12 +18,6 @@ namespace Cysania.Custom
 			_Values = new ArrayList();
 		}
 
-		private CustomPropertyValueCollection(Hashtable names, ArrayList values)
-		{
-			_Names = (Hashtable)names.Clone();
-			_Values = (ArrayList)values.Clone();
-		}
-
 		/// <summary>
 		/// A null or repeated name throws, and the value is not added.
 		/// </summary>
@@ -69,12 +63,14 @@ namespace Cysania.Custom
 		}
 
 		/// <summary>
-		/// Only the lists are copied; the CustomPropertyValue objects are shared, as in
-		/// CustomPropertyCollection.Clone.
+		/// Each value is copied, so edits to the clone leave these values as they are.
 		/// </summary>
 		public object Clone()
 		{
-			return new CustomPropertyValueCollection(_Names, _Values);
+			CustomPropertyValueCollection clone = new CustomPropertyValueCollection();
+			foreach (CustomPropertyValue value in _Values)
+				clone.Add(value.Clone());
+			return clone;
 		}
 	}
 }
