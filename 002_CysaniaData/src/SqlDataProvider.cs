@@ -897,7 +897,7 @@ namespace  Cysania.Data
                 SqlCommand cmd = new SqlCommand(DatabaseOwner + "cysania_PollItems_Update", cn);
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.Add("@pollItemID", SqlDbType.Int).Value = poll.PollItemID;
-                cmd.Parameters.Add("@pollItemName", SqlDbType.NVarChar, 32).Value = poll.Title;
+                cmd.Parameters.Add("@pollItemName", SqlDbType.NVarChar, 64).Value = poll.Title;
                 cmd.Parameters.Add("@pollItemValue", SqlDbType.Int).Value = poll.Value;
                 cmd.Connection.Open();
                 cmd.ExecuteNonQuery();

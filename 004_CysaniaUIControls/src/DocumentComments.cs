@@ -41,13 +41,13 @@ namespace Cysania.UI.Controls
                     return (string)o;
                 else
                 {
-                    // Falls back to the "path" query value and caches it; the raw value is kept,
-                    // so CheckRepairPath runs again on every later read.
+                    // Falls back to the "path" query value and caches it repaired, so later reads
+                    // return the same path.
                     o=Context.Request.QueryString["path"];
                     if(o!=null)
                     {
-                        ViewState["Path"]=o;
-                        return Cysania.FileSystem.Path.CheckRepairPath((string)o);
+                        ViewState["Path"]=o=Cysania.FileSystem.Path.CheckRepairPath((string)o);
+                        return (string)o;
                     }
                     else
                         return null;

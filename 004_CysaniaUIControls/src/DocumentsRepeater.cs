@@ -44,8 +44,8 @@ namespace Cysania.UI.Controls
                     o=Context.Request.QueryString["path"];
                     if(o!=null)
                     {
-                        ViewState["Path"]=o;
-                        return Cysania.FileSystem.Path.CheckRepairPath((string)o);
+                        ViewState["Path"]=o=Cysania.FileSystem.Path.CheckRepairPath((string)o);
+                        return (string)o;
                     }
                     else
                         return null;

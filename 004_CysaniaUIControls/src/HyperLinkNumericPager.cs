@@ -53,12 +53,13 @@ namespace Cysania.UI.Controls
 
             // if there are no pages, stop.
             if (totalPages <= 1) return;
-            this.AddAttributesToRender(writer);
+            this.RenderBeginTag(writer);
             RenderFirst(writer);
             RenderPrevious(writer);
             RenderPagingButtons(writer);
             RenderNext(writer);
             RenderLast(writer);
+            this.RenderEndTag(writer);
 
         }
         private void RenderFirst(HtmlTextWriter writer)
@@ -301,10 +302,10 @@ namespace Cysania.UI.Controls
 			{
 				return context.CurrentUri.AbsoluteUri.ToString() + "?PageIndex="+pageIndex;
 			}
-			if(context.CurrentUri.AbsoluteUri.IndexOf("PageIndex=")==-1)
+			if(context.CurrentUri.AbsoluteUri.IndexOf("PageIndex=", StringComparison.OrdinalIgnoreCase)==-1)
 				return context.CurrentUri.AbsoluteUri.ToString() + "&PageIndex="+pageIndex;
 			// Replaces an existing PageIndex value in the current URL with the new page number.
-			return Regex.Replace(context.CurrentUri.AbsoluteUri.ToString(),@"PageIndex=(\d+\.?\d*|\.\d+)","PageIndex="+pageIndex);
+			return Regex.Replace(context.CurrentUri.AbsoluteUri.ToString(),@"PageIndex=(\d+\.?\d*|\.\d+)","PageIndex="+pageIndex, RegexOptions.IgnoreCase);
         }
 
 		/// <summary>
@@ -356,11 +357,11 @@ namespace Cysania.UI.Controls
                 }
                 else
                 {
-                    if(this.Context.Request.QueryString["pageindex"]!=null)
-                        _pageIndex=int.Parse(this.Context.Request.QueryString["pageindex"])-1;
+                    int queryIndex;
+                    if(int.TryParse(this.Context.Request.QueryString["pageindex"], out queryIndex))
+                        _pageIndex=queryIndex-1;
                 }
-                // Negative values come back as 0; a query value that is not a number makes
-                // int.Parse throw.
+                // Negative values come back as 0; a query value that is not a number is ignored.
                 if (_pageIndex < 0) return 0;
                 return _pageIndex;	
             }
@@ -435,9 +436,9 @@ namespace Cysania.UI.Controls
 					}
 				}
 				if(!has)
-					RawURL = RawURL.Replace( ps, string.Join( "&", pnames )+ "&"+ QueryName + "={0}" );
+					RawURL = RawURL.Substring( 0, RawURL.IndexOf("?")+1 ) + string.Join( "&", pnames )+ "&"+ QueryName + "={0}";
 				else
-					RawURL = RawURL.Replace( ps, string.Join( "&", pnames ) );
+					RawURL = RawURL.Substring( 0, RawURL.IndexOf("?")+1 ) + string.Join( "&", pnames );
 			}
 			else
 				 RawURL = RawURL + "?"+ QueryName + "={0}";

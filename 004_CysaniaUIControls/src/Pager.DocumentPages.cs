@@ -61,13 +61,14 @@ namespace Cysania.UI.Controls
 			get
 			{
 				int index = base.SelectIndex;
-				// pagenum is 1-based; pagenum=3 gives index 2. A missing value gives 0, and a
-				// non-numeric value throws.
+				// pagenum is 1-based; pagenum=3 gives index 2. A missing or non-numeric value
+				// gives 0.
 				if(index == (-1))//如果为-1，就从PageNum参数中获取，如果没有默认为0；
 				{
-					if(!String.IsNullOrEmpty(this.Context.Request.QueryString ["pagenum"]))
+					int pageNum;
+					if(int.TryParse(this.Context.Request.QueryString ["pagenum"], out pageNum))
 					{
-						index = int.Parse(this.Context.Request.QueryString ["pagenum"]) - 1;
+						index = pageNum - 1;
 					}
 					else
 					{

@@ -21,6 +21,7 @@ public class AdsFilesTests
             Assert.False(image.AuthorizationUpload("a.aspx"));
             Assert.True(image.IsAuthorization("view"));
             Assert.False(image.IsAuthorization("upload"));
+            Assert.True(FileExplorerConfiguration.GetConfiguration().FileExplorerCollection["flash"].IsAuthorization("view"));
         });
         host.Run("ed", () => Assert.False(FileExplorerConfiguration.GetConfiguration().FileExplorerCollection["image"].IsAuthorization("upload")));
         host.Run("admin", () => Assert.True(FileExplorerConfiguration.GetConfiguration().FileExplorerCollection["image"].IsAuthorization("upload")));

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Web;
+using Cysania.Custom;
+using Cysania.Custom.CustomPropertyControl;
 using Cysania.FileSystem;
 using Xunit;
 
@@ -11,7 +13,7 @@ public class PagesTests
 {
     readonly SiteHost host;
     // The edit page makes the site's starting data (Everyone may read, /news/ with properties and types, an ad).
-    public PagesTests(SiteHost host) { this.host = host; host.Get("admin/edit.aspx", "path=/news/"); }
+    public PagesTests(SiteHost host) { this.host = host; host.Run("", Users.Ensure); host.Get("admin/edit.aspx", "path=/news/"); }
 
     static string Value(string html, string name)
     {
@@ -48,6 +50,27 @@ public class PagesTests
             Assert.Equal(1, d.GetTypes().Count);
             Assert.NotNull(d.GetTypes()["国内"]);
         });
+
+        // An editor whose stored controlName differs in case from cysania/CustomPropertyControls is read back too.
+        host.Run("admin", () =>
+        {
+            CategoryController.CreateDirectory("/cpc5/");
+            DocumentCustomPropertyController.Instance().AddCustomProperty(new CustomProperty { Name = "Note", Path = "/cpc5/", PropertyType = typeof(string) });
+            CustomPropertyControlController.CreateCustomPropertyControl(new CustomPropertyControlInfo { Path = "/cpc5/",
+                CustomPropertyID = DocumentCustomPropertyController.Instance().GetCustomProperty("/cpc5/", "Note").CustomPropertyID,
+                ControlXMLData = "<CustomPropertyControl controlName='cpctextbox'><control><label text='备注' /><set columns='20' /></control></CustomPropertyControl>" });
+        });
+        string form = host.Get("admin/edit.aspx", "path=/cpc5/");
+        string noteBox = Regex.Match(form, "备注<input[^>]*name=\"([^\"]+)\"").Groups[1].Value;
+        Assert.StartsWith("302", host.Get("admin/edit.aspx", "path=/cpc5/", "__VIEWSTATE=" + Field(form, "__VIEWSTATE") + "&__EVENTVALIDATION="
+            + Field(form, "__EVENTVALIDATION") + "&docName=n&subject=s&content=c&" + HttpUtility.UrlEncode(noteBox) + "=" + HttpUtility.UrlEncode("备注值") + "&ctl01=" + HttpUtility.UrlEncode("保存")));
+        host.Run("", () => Assert.Equal("备注值", DocumentController.GetDocument("/cpc5/", "n").GetPropertyValue("Note")));
+
+        // Reading Values leaves the editors on the page.
+        File.WriteAllText(System.IO.Path.Combine(host.SiteDir, "admin", "values.aspx"), "<%@ Page Language=\"C#\" %><script runat=\"server\">"
+            + "void Page_Load(object s, EventArgs e) { props.FindControl(\"Author\"); Response.Write(props.Values.Count); }</script>"
+            + "<form runat=\"server\"><cpc:DocumentCustomPropertyControlsStage id=\"props\" Path=\"/news/\" runat=\"server\" /></form>");
+        Assert.Contains("name=\"props$Published$tbDateControl\"", host.Get("admin/values.aspx"));
     }
 
     [Fact]
@@ -61,12 +84,16 @@ public class PagesTests
         Assert.Contains("[国内]", first);
         Assert.DoesNotContain("文档1<", first);
         Assert.Contains("default_2.aspx", first);
+        Assert.Contains("<span id=\"pager\"><a id=\"pager_Prev\"", first);
         Assert.Contains("新闻", first);             // SiteMapPath
         Assert.Contains("Cysania 新闻", first);     // AdRotator
         string second = host.Get("news/list/default_2.aspx");
         Assert.Contains("文档1<", second);
         Assert.DoesNotContain("文档6", second);
         Assert.Contains("list/", host.Get("news/default.aspx"));   // CategoriesRepeater
+        string queried = host.Get("default.aspx", "path=news/list");   // the path query value, repaired
+        Assert.Contains("文档6", queried);
+        Assert.Contains("\"/news/list/default_2.aspx\"", queried);
     }
 
     [Fact]
@@ -82,6 +109,8 @@ public class PagesTests
         Assert.Contains("paged_pn_2.aspx", page);
         Assert.Contains("一条评论", page);
         Assert.Contains("第二页", host.Get("news/paged_pn_2.aspx"));
+        host.Run("admin", () => { for (int i = 2; i <= 6; i++) Users.Doc("/comments/news/paged/", "c" + i); });
+        Assert.Contains("\"/news/paged_ci_2.aspx\"", host.Get("document.aspx", "path=news&DocumentName=paged"));
 
         // enabledToStatic: the page was written to paged.html, which is served until it is older than its minutes.
         string html = System.IO.Path.Combine(host.SiteDir, "news", "paged.html");
@@ -139,6 +168,8 @@ public class PagesTests
     {
         Assert.StartsWith("302", Save("/news/", "viewed", "浏览的文档", "赵六"));
         host.Get("document.aspx", "path=/news/&DocumentName=viewed");
+        // One of the application's pooled instances goes; the others keep the jobs running.
+        host.Run("", () => { Cysania.HttpModule.JobsModule module = new Cysania.HttpModule.JobsModule(); module.Init(null); module.Dispose(); });
         // JobsModule started JobController; CounterJob runs every minute (site Web.config) and saves the view.
         DateTime end = DateTime.Now.AddSeconds(150);
         while (true)

@@ -53,6 +53,8 @@ public class PermissionsTests
             Document d = DocumentController.GetDocument("/p13/", "d");
             d.Subject = "改";
             Assert.Throws<DocumentAccessDeniedException>(() => d.Update());
+            // Moving a document needs the right to create one at its new path.
+            Assert.Throws<DocumentAccessDeniedException>(() => e.Update("改", "e", "/", "ed", "", DateTime.Now, DateTime.Now));
             Assert.Throws<DocumentAccessDeniedException>(() => DocumentController.GetAllDocuments("/p13/"));
         });
         host.Run("admin", () =>

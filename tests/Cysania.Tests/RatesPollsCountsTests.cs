@@ -23,7 +23,7 @@ public class RatesPollsCountsTests
             Assert.Equal(2, d.GetRates().Count);
 
             RateController.RedressalRate(items[0].RateItemID, "/r14/d");
-            RateController.RedressalRate(items[0].RateItemID, "/r14/d");
+            RateController.RedressalRate(items[0].RateItemID, "r14/d");
             Assert.Equal(6, d.GetRates()[0].Quality);
             Assert.Equal(2, d.GetRates().Count);
             RateController.RedressalRate(items[1].RateItemID, "/r14/d");

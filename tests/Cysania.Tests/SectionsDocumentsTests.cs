@@ -120,11 +120,56 @@ public class SectionsDocumentsTests
             Assert.Equal("新", DocumentController.GetDocument("/d9/sub/", "a").Subject);
             Assert.Equal(2, DocumentController.GetAllDocuments("/d9/").Count);
             Assert.Single(CategoryController.GetCategory("/d9/sub/").GetDocumentsOnlySelf());
+            Document b = DocumentController.GetDocument("/d9/", "b");
+            Assert.Equal(1, DocumentController.GetDocuments("/d9/sub/", 0, 10).TotalRecords);
+            b.Update("乙", "b", "/d9/sub/", "admin", "", b.CreationDate, DateTime.Now);
+            Assert.Equal(2, DocumentController.GetDocuments("/d9/sub/", 0, 10).TotalRecords);
+            Assert.Equal("乙", DocumentController.GetDocument("/d9/sub/", "b").Subject);
+            DocumentController.Delete("/d9/sub/", "b");
 
             DocumentController.Delete("/d9/sub/", "a");
             Assert.Null(DocumentController.GetDocument("/d9/sub/", "a"));
             Assert.Empty(DocumentController.GetAllDocuments("/d9/sub/"));
             Assert.Throws<CategoryNotFoundException>(() => DocumentController.GetAllDocuments("/d9/none/"));
+        });
+    }
+
+    // A path is matched as written when caches are cleared, "+" and "." included.
+    [Fact]
+    public void PathWithRegexCharactersKeepsCachesInStep()
+    {
+        host.Run("admin", () =>
+        {
+            CategoryController.CreateDirectory("/c++/v1.0/");
+            Assert.Empty(TypeController.GetTypes("/c++/"));
+            TypeController.CreateTypeColumn(new TypeColumn { Title = "分类", Path = "/c++/" });
+            TypeController.CreateType("/c++/", "stl");
+            Assert.Single(TypeController.GetTypeColumns("/c++/"));
+            Assert.Single(TypeController.GetTypes("/c++/"));
+            Assert.Empty(Cysania.Rates.RateController.GetRateItems("/c++/"));
+            Cysania.Rates.RateController.CreateRateItem("/c++/", "好", 1);
+            Assert.Single(Cysania.Rates.RateController.GetRateItems("/c++/"));
+            Cysania.Custom.DocumentCustomPropertyController.Instance().AddCustomProperty(new Cysania.Custom.CustomProperty { Name = "Lang", Path = "/c++/", PropertyType = typeof(string) });
+            int lang = Cysania.Custom.DocumentCustomPropertyController.Instance().GetCustomProperty("/c++/", "Lang").CustomPropertyID;
+            Cysania.Custom.CustomPropertyControl.CustomPropertyControlController.CreateCustomPropertyControl(
+                new Cysania.Custom.CustomPropertyControl.CustomPropertyControlInfo { Path = "/c++/", CustomPropertyID = lang, ControlXMLData = "<CPCTextBox />" });
+            Assert.True(Cysania.Custom.CustomPropertyControl.CustomPropertyControlController.Exists("/c++/", lang));
+            PermissionsTests.Allow("/c++/", "Editors", Cysania.Security.Permissions.PermissionController.ReadDocument);
+            Assert.True(Cysania.Security.Permissions.PermissionController.Exists("/c++/", "Editors"));
+            Cysania.Security.Permissions.PermissionController.DeletePermission("/c++/", "Editors");
+            Assert.False(Cysania.Security.Permissions.PermissionController.Exists("/c++/", "Editors"));
+            Assert.Equal(0, DocumentController.GetDocuments("/c++/v1.0/", 0, 10).TotalRecords);
+            Users.Doc("/c++/v1.0/", "d");
+            Assert.Equal(1, DocumentController.GetDocuments("/c++/v1.0/", 0, 10).TotalRecords);
+            Counter.AddViewCount("/c++/v1.0/", "d");
+            new CounterJob().Execute(null);
+            Assert.Equal(1, Counter.GetViewCount("/c++/v1.0/", "d", ViewCounterType.Total));
+            Category v = CategoryController.GetCategory("/c++/v1.0/");
+            v.MoveTo("/");
+            Assert.NotNull(DocumentController.GetDocument("/v1.0/", "d"));
+            Assert.Empty(CategoryController.GetChildCategories("/c++/"));
+            CategoryController.GetCategory("/c++/").Delete();
+            Assert.Null(CategoryController.GetCategory("/c++/"));
         });
     }
 

@@ -58,7 +58,8 @@ public class TypesPropertiesTests
             docs.AddCustomProperty(new CustomProperty { Name = "Author", Path = "/c11/", PropertyType = typeof(string), SerializeAs = CustomSerializeAs.String, PropertyValueFormatString = "作者：{0}", PropertyColumnID = column.Id });
             docs.AddCustomProperty(new CustomProperty { Name = "Tags", Path = "/c11/", PropertyType = typeof(string[]), SerializeAs = CustomSerializeAs.Xml });
             docs.AddCustomProperty(new CustomProperty { Name = "Scores", Path = "/c11/", PropertyType = typeof(int[]), SerializeAs = CustomSerializeAs.Binary });
-            docs.AddCustomProperty(new CustomProperty { Name = "Size", Path = "/c11/", PropertyType = typeof(int), SerializeAs = CustomSerializeAs.String, DefaultValue = "7" });
+            docs.AddCustomProperty(new CustomProperty { Name = "Size", Path = "/c11/", PropertyType = typeof(int), SerializeAs = CustomSerializeAs.String, DefaultValue = "7", PropertyValueFormatString = "{0:000}" });
+            docs.AddCustomProperty(new CustomProperty { Name = "Note", Path = "/c11/", PropertyType = typeof(string[]) });
             Assert.Throws<CustomPropertyExistsException>(() => docs.AddCustomProperty(new CustomProperty { Name = "author", Path = "/c11/", PropertyType = typeof(string) }));
             Assert.Equal("Author", docs.GetProperties("/c11/", column)[0].Name);
 
@@ -74,6 +75,8 @@ public class TypesPropertiesTests
             Assert.Equal(new[] { "甲", "乙" }, (string[])d.GetPropertyValue("Tags"));
             Assert.Equal(new[] { 1, 2 }, (int[])d.GetPropertyValue("Scores"));
             Assert.Equal(7, d.GetPropertyValue("Size"));
+            Assert.Equal("007", d.GetPropertyValue("Size", true));
+            Assert.Equal("", d.GetPropertyValue("Note", true));
 
             CategoryCustomPropertyController sections = new CategoryCustomPropertyController();
             sections.AddCustomProperty(new CustomProperty { Name = "Banner", Path = "/c11/", PropertyType = typeof(string), SerializeAs = CustomSerializeAs.String });
@@ -86,6 +89,19 @@ public class TypesPropertiesTests
             Assert.Equal("无", CategoryController.GetCategory("/c11/").GetPropertyValue("Footer"));
             docs.AddCustomProperty(new CustomProperty { Name = "Extra", Path = "/c11/", PropertyType = typeof(string), SerializeAs = CustomSerializeAs.String, DefaultValue = "无" });
             Assert.Equal("无", DocumentController.GetDocument("/c11/", "d").GetPropertyValue("Extra"));
+
+            // Values of a document and a section whose properties are all binary (the string part is empty).
+            CategoryController.CreateDirectory("/c11b/");
+            docs.AddCustomProperty(new CustomProperty { Name = "Marks", Path = "/c11b/", PropertyType = typeof(int[]), SerializeAs = CustomSerializeAs.Binary });
+            Document bin = new Document { Path = "/c11b/", Name = "d", Subject = "s", Content = "" };
+            bin.SetPropertyValue("Marks", new[] { 3 });
+            bin.Create();
+            Assert.Equal(new[] { 3 }, (int[])DocumentController.GetDocument("/c11b/", "d").GetPropertyValue("Marks"));
+            sections.AddCustomProperty(new CustomProperty { Name = "Logo", Path = "/c11b/", PropertyType = typeof(byte[]), SerializeAs = CustomSerializeAs.Binary });
+            c = CategoryController.GetCategory("/c11b/");
+            c.SetPropertyValue("Logo", new byte[] { 1, 2 });
+            c.Update();
+            Assert.Equal(new byte[] { 1, 2 }, (byte[])CategoryController.GetCategory("/c11b/").GetPropertyValue("Logo"));
 
             // With no default, a typed property gives its type's default, also once saved (When is kept as Xml).
             docs.AddCustomProperty(new CustomProperty { Name = "Count", Path = "/c11/", PropertyType = typeof(int) });

@@ -86,21 +86,19 @@ namespace Cysania.Custom
         /// <returns></returns>
         public virtual string GetPropertyValue(string propertyName, bool applyFormatString)
         {
-            // A null value or default makes ToString throw here.
-            string obj = GetPropertyValue(propertyName).ToString();
+            // A null value or default gives an empty string.
+            object obj = GetPropertyValue(propertyName);
             if (applyFormatString)
             {
                 CustomProperty Prop = Properties[propertyName];
                 if (!String.IsNullOrEmpty(Prop.PropertyValueFormatString))
                 {
-                    // The value is already a string here, so numeric specifiers have no effect.
-                    // "{0:N2}" with 5 gives "5", not "5.00".
-                    obj = String.Format(Prop.PropertyValueFormatString, obj);
-                    return obj;
+                    // The value keeps its type here, so "{0:N2}" with 5 gives "5.00".
+                    return String.Format(Prop.PropertyValueFormatString, obj);
                 }
             }
 
-            return obj;
+            return Convert.ToString(obj);
         }
 
         #endregion

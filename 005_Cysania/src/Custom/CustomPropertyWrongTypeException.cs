@@ -8,6 +8,7 @@ namespace Cysania.Custom
     /// Implements IException alongside Exception. The protected constructor lets the exception be
     /// rebuilt by runtime serialization.
     /// </summary>
+    [Serializable()]
     public class CustomPropertyWrongTypeException : Exception, IException
     {
         public CustomPropertyWrongTypeException()

@@ -167,7 +167,7 @@ namespace Cysania.Custom
         {
             // The regex is the key with "^" in front and an any-tail suffix, so clearing "/a/"
             // also clears "/a/b/" and every deeper path.
-            string pattern = string.Format("^" + string.Format(CUSTOMPROPERTIESKEY, Identifier, path) + @"(\S*\s*)*$");
+            string pattern = "^" + string.Format(CUSTOMPROPERTIESKEY, Identifier, System.Text.RegularExpressions.Regex.Escape(path)) + @"(\S*\s*)*$";
             DataCache.RemoveByPattern(pattern);
         }
 
@@ -260,7 +260,7 @@ namespace Cysania.Custom
 
         protected internal virtual void RemovePropertyColumnCacheByPattern(string path)
         {
-            string pattern = string.Format("^" + string.Format(PROPERTYCOLUMNKEY, Identifier, path) + @"(\S*\s*)*$");
+            string pattern = "^" + string.Format(PROPERTYCOLUMNKEY, Identifier, System.Text.RegularExpressions.Regex.Escape(path)) + @"(\S*\s*)*$";
             DataCache.RemoveByPattern(pattern);
             // Also clears the property caches for the same path and every path below it.
             this.RemoveCacheByPattern(path);

@@ -136,9 +136,10 @@ namespace Cysania.Data
             propertyNames = propertynames.Split(':');
             propertyValueString = Convert.ToString(dr["PropertyValuesString"]);
 
-            // The binary column is fetched only when the string part is non-empty; otherwise an
-            // empty array is passed so the parser never receives null.
-            if (!string.IsNullOrEmpty(propertyValueString))
+            // The binary column is fetched whenever it holds a value, even when every property is
+            // binary and the string part is empty; otherwise an empty array is passed so the parser
+            // never receives null.
+            if (!dr.IsDBNull(dr.GetOrdinal("PropertyValuesBinary")))
             {
                 int iBinary = dr.GetOrdinal("PropertyValuesBinary");
 
@@ -237,7 +238,7 @@ namespace Cysania.Data
             propertyNames = propertynames.Split(':');
             propertyValueString = Convert.ToString(dr["PropertyValuesString"]);
 
-            if (!string.IsNullOrEmpty(propertyValueString))
+            if (!dr.IsDBNull(dr.GetOrdinal("PropertyValuesBinary")))
             {
                 int iBinary = dr.GetOrdinal("PropertyValuesBinary");
 
@@ -305,7 +306,7 @@ namespace Cysania.Data
             propertyNames = propertynames.Split(':');
             propertyValueString = Convert.ToString(dr["PropertyValuesString"]);
 
-            if (!string.IsNullOrEmpty(propertyValueString))
+            if (!dr.IsDBNull(dr.GetOrdinal("PropertyValuesBinary")))
             {
                 int iBinary = dr.GetOrdinal("PropertyValuesBinary");
 

@@ -42,8 +42,9 @@ namespace Cysania.FileExplorer
                     // the first "filemanage" element is read.
                     if (xmlNode.Name.ToLower() == "filemanage")
                     {
-                        // Permissions read from the section node itself act as defaults. A child's
-                        // own permission with the same name wins over the default.
+                        // Permissions read from the section node itself (beside its fileManage
+                        // element) act as defaults. A child's own permission with the same name wins
+                        // over the default.
                         Dictionary<string, ManagePermission> viewManagePermissions = this.LoadManagePermission(node);
                         foreach (XmlNode child in xmlNode.ChildNodes)
                         {
@@ -72,15 +73,18 @@ namespace Cysania.FileExplorer
         }
 
         /// <summary>
-        /// Reads the grandchildren of node, and each needs permissionName and roles. Roles are
-        /// split on commas without trimming, so "a, b" gives "a" and " b". A repeated
-        /// permissionName throws ArgumentException.
+        /// Reads the grandchildren of node, except those of a fileManage element, which are file
+        /// entries; each needs permissionName and roles. Roles are split on commas without
+        /// trimming, so "a, b" gives "a" and " b". A repeated permissionName throws
+        /// ArgumentException.
         /// </summary>
         private Dictionary<string, ManagePermission> LoadManagePermission(XmlNode node)
         {
             Dictionary<string, ManagePermission> managePermission = new Dictionary<string, ManagePermission>();
             foreach (XmlNode k in node.ChildNodes)
             {
+                if (k.Name.ToLower() == "filemanage")
+                    continue;
                 foreach (XmlNode k1 in k.ChildNodes)
                 {
                     ManagePermission permission = new ManagePermission();

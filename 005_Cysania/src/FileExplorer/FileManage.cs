@@ -40,8 +40,8 @@ namespace Cysania.FileExplorer
         public bool AuthorizationUpload(string fileName)
         {
             // UploadExtensions is inserted as a regex alternation such as "jpg|gif", so it must be
-            // in that form. The match ignores case.
-            string patten = "^*.(" + UploadExtensions + ")$";
+            // in that form. The name must end in a dot and one of them; the match ignores case.
+            string patten = "^.*\\.(" + UploadExtensions + ")$";
 
             Regex regex = new Regex(patten,
                 RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);

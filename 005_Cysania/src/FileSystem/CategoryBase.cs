@@ -277,10 +277,10 @@ namespace Cysania.FileSystem
                     // The section moved, so both the new and the old parent's child lists are
                     // stale.
                     CategoryController.RemoveCategoriesCacheByPattern(Cysania.FileSystem.Path.GetParentPath(OldPath));
-                    // OldPath goes into the regex unescaped. For "/news/" the pattern is
+                    // OldPath goes into the regex escaped. For "/news/" the pattern is
                     // "^(\S*\s*)/news/(\S*\s*)*$", which matches cache keys containing "/news/"
                     // after at most one space-separated token.
-                    string key = string.Concat("^(\\S*\\s*){0}(\\S*\\s*)*$".Replace("{0}", OldPath));
+                    string key = string.Concat("^(\\S*\\s*){0}(\\S*\\s*)*$".Replace("{0}", System.Text.RegularExpressions.Regex.Escape(OldPath)));
                     Cysania.Caching.DataCache.RemoveByPattern(key);
                     DocumentController.RemoveDocumentsCacheByPathPattern(OldPath);
 
@@ -311,7 +311,7 @@ namespace Cysania.FileSystem
             Cysania.Data.DataProvider.Instance().DeleteCategory(Path);
             CategoryController.RemoveCategoriesCacheByPattern(Cysania.FileSystem.Path.GetParentPath(Path));
             // OldPath equals Path unless Path was reassigned on this instance.
-            string key = string.Concat("^(\\S*\\s*){0}(\\S*\\s*)*$".Replace("{0}", OldPath));
+            string key = string.Concat("^(\\S*\\s*){0}(\\S*\\s*)*$".Replace("{0}", System.Text.RegularExpressions.Regex.Escape(OldPath)));
             Cysania.Caching.DataCache.RemoveByPattern(key);
             DocumentController.RemoveDocumentsCacheByPathPattern(OldPath);
           

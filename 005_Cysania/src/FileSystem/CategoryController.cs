@@ -167,7 +167,7 @@ namespace Cysania.FileSystem
 
         internal static void RemoveCategoriesCacheByPattern(string path)
         {
-            DataCache.RemoveByPattern(string.Format(_RemoveCategoriesCacheByPattern, path));
+            DataCache.RemoveByPattern(string.Format(_RemoveCategoriesCacheByPattern, System.Text.RegularExpressions.Regex.Escape(path)));
         }
 
         internal static void RemoveRelationshipsCache()

@@ -69,7 +69,7 @@ namespace Cysania.FileSystem
 					string documentName = Cysania.FileSystem.Path.GetPathName(key);
 					// Removes every cached count for this document whatever its date range, since
 					// the pattern ends in a wildcard after startDate.
-					string pattern = string.Format(_RemoveDocumentViewCountCacheByPathPattern, path, documentName);
+					string pattern = string.Format(_RemoveDocumentViewCountCacheByPathPattern, System.Text.RegularExpressions.Regex.Escape(path), System.Text.RegularExpressions.Regex.Escape(documentName));
 					Cysania.Caching.DataCache.RemoveByPattern(pattern);
 				}
 			}
@@ -87,7 +87,9 @@ namespace Cysania.FileSystem
 
 			string itemKey = string.Format(_DocumentViewCountCacheKey, path, documentName, start, end);
 			int viewCount = 0;
-			if (Cysania.Caching.DataCache.GetItem(itemKey) == null)
+			// The entry is read once, so one that expires meanwhile cannot be read as null.
+			object cached = Cysania.Caching.DataCache.GetItem(itemKey);
+			if (cached == null)
 			{
 				viewCount = DataProvider.Instance().GetViewCount(document.DocumentID, start, end);
 
@@ -97,7 +99,7 @@ namespace Cysania.FileSystem
 			}
 			else
 			{
-				viewCount = (int)Cysania.Caching.DataCache.GetItem(itemKey);
+				viewCount = (int)cached;
 
 				return viewCount;
 			}

@@ -378,7 +378,7 @@ namespace Cysania.FileSystem
 				}
 			}
 
-			if(this.OldPath.ToLower() == this.Path.ToLower())
+			if(this.OldPath.ToLower() == Cysania.FileSystem.Path.CheckRepairPath(path).ToLower())
 			{
 				DataProvider.Instance().UpdateDocument(this.DocumentID ,subject, name,path,userName,content,creationDate,updateDate);
 
@@ -387,19 +387,19 @@ namespace Cysania.FileSystem
 			}
 			else
 			{
-				Category cxCategory = CategoryController.GetCategory(this.Path);
+				Category cxCategory = CategoryController.GetCategory(path);
 
 				if(!cxCategory.IsAuthorization(Cysania.Security.Permissions.PermissionController.CreateDocument))
 				{
 					throw new DocumentAccessDeniedException(
-						string.Format(Cysania.Resources.Exceptions.ResourceManager.GetString("Edit_document_access_denied_3",System.Threading.Thread.CurrentThread.CurrentCulture),Path));
+						string.Format(Cysania.Resources.Exceptions.ResourceManager.GetString("Edit_document_access_denied_3",System.Threading.Thread.CurrentThread.CurrentCulture),path));
 				}
 
 				DataProvider.Instance().UpdateDocument(this.DocumentID ,subject, name,path,userName,content,creationDate,updateDate);
 
 				DocumentController.RemoveDocumentCache(this.OldPath,this.OldName);
 				DocumentController.RemoveDocumentsCacheByPathPattern(this.OldPath);
-				DocumentController.RemoveDocumentsCacheByPathPattern(this.Path);
+				DocumentController.RemoveDocumentsCacheByPathPattern(path);
 			}
 		}
 

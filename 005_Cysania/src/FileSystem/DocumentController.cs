@@ -545,9 +545,8 @@ namespace Cysania.FileSystem
             // documents do not serve stale entries.
             foreach (string p in paths)
             {
-                // The path is put into the regex as it is, so regex characters in a path change
-                // what the pattern matches.
-                string pattern = string.Format(_RemoveDocumentsCacheByPathPattern, p);
+                // The path is escaped, so it is matched as written.
+                string pattern = string.Format(_RemoveDocumentsCacheByPathPattern, System.Text.RegularExpressions.Regex.Escape(p));
                 DataCache.RemoveByPattern(pattern);
             }
         }
@@ -555,7 +554,7 @@ namespace Cysania.FileSystem
         {
             // This matches every single-document key whose path starts with the given path,
             // including documents in subfolders.
-            string pattern = string.Format(_RemoveDocumentCacheByPattern, path);
+            string pattern = string.Format(_RemoveDocumentCacheByPattern, System.Text.RegularExpressions.Regex.Escape(path));
             DataCache.RemoveByPattern(pattern);
         }
         #endregion

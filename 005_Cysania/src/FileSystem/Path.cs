@@ -10,8 +10,8 @@ namespace Cysania.FileSystem
 	public static class Path
 	{
 		/// <summary>
-		/// Returns the last segment without slashes, for example "/a/b/" gives "b"; the root
-		/// returns "/".
+		/// Returns the last segment without slashes, for example "/a/b/" and "a/b" give "b"; the
+		/// root returns "/".
 		/// </summary>
 		public static string GetPathName(string path)
 		{
@@ -19,7 +19,7 @@ namespace Cysania.FileSystem
 			{
 				return "/";
 			}
-			path = path.Replace(GetParentPath(path), "");
+			path = CheckRepairPath(path).Replace(GetParentPath(path), "");
 			return path.TrimEnd('/');
 		}
 

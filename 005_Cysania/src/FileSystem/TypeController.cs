@@ -227,10 +227,9 @@ namespace Cysania.FileSystem
 
         internal static void RemoveCacheByPattern(string path)
         {
-            // The path is inserted without escaping, so regex characters in a path change what is
-            // matched. The trailing group accepts any characters, so all descendant paths are
-            // cleared too.
-            string pattern = string.Format("^" + string.Format(TYPES_CACHE_KEY,path) + @"(\S*\s*)*$");
+            // The path is escaped, so it is matched as written. The trailing group accepts any
+            // characters, so all descendant paths are cleared too.
+            string pattern = "^" + string.Format(TYPES_CACHE_KEY,System.Text.RegularExpressions.Regex.Escape(path)) + @"(\S*\s*)*$";
             DataCache.RemoveByPattern(pattern);
         }
 
@@ -313,7 +312,7 @@ namespace Cysania.FileSystem
 
         internal static void RemoveTypeColumnCacheByPattern(string path)
         {
-            string pattern = string.Format("^" + string.Format(TYPECOLUMNKEY, path) + @"(\S*\s*)*$");
+            string pattern = "^" + string.Format(TYPECOLUMNKEY, System.Text.RegularExpressions.Regex.Escape(path)) + @"(\S*\s*)*$";
             DataCache.RemoveByPattern(pattern);
             // Type lists also depend on the columns, so they are cleared together with the column
             // lists.

@@ -51,8 +51,9 @@ namespace Cysania.HttpHandler
 
 				//获取转换后的物理路径
 				string physicalPath = context.Request.PhysicalApplicationPath + pageUrl;
-				// The static file sits beside the requested URL with ".aspx" changed to ".html".
-				string newPageHtml = context.Request.PhysicalApplicationPath + currUrl.Replace(".aspx", ".html");
+				// The static file sits beside the requested URL, without its query string, with
+				// ".aspx" changed to ".html".
+				string newPageHtml = context.Request.PhysicalApplicationPath + currUrl.Split('?')[0].Replace(".aspx", ".html");
 
 				//兼容二级虚拟目录，
 				if (appPath != "/")

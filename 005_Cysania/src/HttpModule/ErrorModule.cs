@@ -47,6 +47,7 @@ namespace Cysania.HttpModule
                 sr = new StreamReader(errorPath, encode);
 
                 errorBody = sr.ReadToEnd();
+                sr.Close();
                 //替换错误消息内容
                 errorBody = errorBody.Replace("{$error}", HttpUtility.HtmlEncode(exception.Message));
                 //替换错误内容详细信息

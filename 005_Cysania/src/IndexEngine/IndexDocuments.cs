@@ -55,6 +55,7 @@ namespace Cysania.IndexEngine
             // The indexed properties of the document's category are added too, so a search on them
             // finds the document.
             Category category = GetCategory(d.Path);
+            if (category == null) return doc;
             foreach (Custom.CustomProperty cp in category.Properties)
             {
                 if (cp.IsIndexField)

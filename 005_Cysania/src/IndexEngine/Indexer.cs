@@ -38,9 +38,9 @@ namespace Cysania.IndexEngine
             // Close and Dispose take effect only once; later calls do nothing.
             if (!disposed)
             {
-                dir.Close();
                 writer.Optimize();
                 writer.Close();
+                dir.Close();
 
                 disposed = true;
             }

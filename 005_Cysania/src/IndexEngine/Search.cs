@@ -30,10 +30,12 @@ namespace Cysania.IndexEngine
             Hits hits = indexSearcher.Search(query);
 
             IndexReader indexReader = IndexReader.Open(indexFilePath);
+            bool locked = false;
             try
             {
                 // 取得写锁, n毫秒超时
                 SearchLock.AquireWriter(30);
+                locked = true;
                 if (hits.Length() > 0)
                 {
                     for (int i = 0; i < hits.Length(); i++)
@@ -49,7 +51,7 @@ namespace Cysania.IndexEngine
             {
                 indexReader.Close();
                 indexSearcher.Close();
-                SearchLock.ReleaseWriter();
+                if (locked) SearchLock.ReleaseWriter();
             }
 
             return hits;
@@ -72,9 +74,10 @@ namespace Cysania.IndexEngine
                     // 取得写锁, n毫秒超时
                     SearchLock.AquireWriter(30);
 
-                    IndexReader indexReader = IndexReader.Open(indexFilePath);
+                    IndexReader indexReader = null;
                     try
                     {
+                        indexReader = IndexReader.Open(indexFilePath);
                         for (int i = 0; i < documentIDs.Length; i++)
                         {
                             indexReader.Delete(new Term("documentID", documentIDs[i].ToString()));
@@ -82,7 +85,7 @@ namespace Cysania.IndexEngine
                     }
                     finally
                     {
-                        indexReader.Close();
+                        if (indexReader != null) indexReader.Close();
                         SearchLock.ReleaseWriter();
                     }
                 }
@@ -97,18 +100,21 @@ namespace Cysania.IndexEngine
             IndexSearcher indexSearcher = new IndexSearcher(IndexManager.GetIndexFilePath(indexFilePath));
 
             Hits hits;
-            // A null or empty sortBy keeps relevance order; otherwise results are sorted on that
-            // field, reversed when reverse is true.
-            if (string.IsNullOrEmpty(sortBy))
-                hits = indexSearcher.Search(query);
-            else
-                hits = indexSearcher.Search(query, new Sort(sortBy, reverse));
+            try
+            {
+                // A null or empty sortBy keeps relevance order; otherwise results are sorted on that
+                // field, reversed when reverse is true.
+                if (string.IsNullOrEmpty(sortBy))
+                    hits = indexSearcher.Search(query);
+                else
+                    hits = indexSearcher.Search(query, new Sort(sortBy, reverse));
 
-            DocumentSet documentSet = GetResults(hits, pageIndex, pageSize);
-
-            indexSearcher.Close();
-
-            return documentSet;
+                return GetResults(hits, pageIndex, pageSize);
+            }
+            finally
+            {
+                indexSearcher.Close();
+            }
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace Cysania.Rates
     {
         private const string _RateItemsCacheKey = "rateItems-path:{0}";
         /// <summary>
-        /// The path is formatted into the regex without escaping. The trailing group also matches
+        /// The path is formatted into the regex escaped. The trailing group also matches
         /// descendant paths, so clearing "/a" clears "/ab" too.
         /// </summary>
         private const string _RemoveDocumentsCacheByPathPattern = "^rateItems-path:{0}(\\S*\\s*)*$";
@@ -141,7 +141,7 @@ namespace Cysania.Rates
 
         internal static void RemoveCacheByPattern(string path)
         {
-            string pattern = string.Format(_RemoveDocumentsCacheByPathPattern, path);
+            string pattern = string.Format(_RemoveDocumentsCacheByPathPattern, System.Text.RegularExpressions.Regex.Escape(path));
             DataCache.RemoveByPattern(pattern);
         }
 

@@ -119,7 +119,7 @@ namespace Cysania.Custom.CustomPropertyControl
 		{
 			// This uses the same anchored pattern as the permission cache. Clearing "/a" also
 			// clears keys for "/a/b".
-			string pattern = string.Format("^" + string.Format(Controls_CACHE_KEY, path) + "(\\S*\\s*)*$");
+			string pattern = "^" + string.Format(Controls_CACHE_KEY, System.Text.RegularExpressions.Regex.Escape(path)) + "(\\S*\\s*)*$";
 			Caching.DataCache.RemoveByPattern(pattern);
 		}
 

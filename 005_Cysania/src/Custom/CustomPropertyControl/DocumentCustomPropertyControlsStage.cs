@@ -126,10 +126,9 @@ namespace Cysania.Custom.CustomPropertyControl
                 // returned.
                 CustomPropertyValueCollection newValues = (CustomPropertyValueCollection)values.Clone();
                 
-                Control temp = new Control();
-                // Children are copied to arrays first because adding a control to temp removes it
-                // from its current parent, which would change the collection being walked. After
-                // this loop the editors belong to temp.
+                // The editors are gathered into a list and stay on the page, so a later render or
+                // read still finds them.
+                System.Collections.Generic.List<Control> temp = new System.Collections.Generic.List<Control>();
                 Control[] controls = new Control[this.Controls.Count];
                 this.Controls.CopyTo(controls, 0);
                 foreach (Control obj in controls)
@@ -140,19 +139,19 @@ namespace Cysania.Custom.CustomPropertyControl
                         obj.Controls[1].Controls.CopyTo(subControls, 0);
                         for(int i=0;i<subControls.Length;i++)
                         {
-                            temp.Controls.Add(subControls[i]);
+                            temp.Add(subControls[i]);
                         }
                     }
                     else
                     {
-                        temp.Controls.Add(obj);
+                        temp.Add(obj);
                     }
 
                     
                 }
                 
                 
-                foreach (Control item in temp.Controls)
+                foreach (Control item in temp)
                 {
 
                     CustomPropertyControlCollection propertyControls = GetCustomPropertyControls();
@@ -168,7 +167,7 @@ namespace Cysania.Custom.CustomPropertyControl
                             System.Xml.XmlNode XmlControlObj = xml.SelectSingleNode("CustomPropertyControl");
                             foreach (ConfigControl config in ControlConfiguration.GetControlConfiguration().Controls)
                             {
-                                if (config.ControlName == XmlControlObj.Attributes["controlName"].Value)
+                                if (config.ControlName.ToLower() == XmlControlObj.Attributes["controlName"].Value.ToLower())
                                 {
                                     ICustomPropertyControl propertyControl = Activator.CreateInstance(System.Type.GetType(config.ControlType)) as ICustomPropertyControl;
                                     // The first matching configuration entry reads the value from

@@ -145,10 +145,9 @@ namespace Cysania.Security.Permissions
 
 		internal static void RemoveCacheByPattern(string path)
 		{
-			// The path is inserted unescaped, so its characters are read as regex syntax. "/news"
-			// gives "^GetPermissions-path:/news(\S*\s*)*$", which also matches the key for
-			// "/news/sport".
-			string pattern = string.Format("^" + string.Format(permissionsCacheKey, path) + "(\\S*\\s*)*$");
+			// The path is escaped, so it is matched as written. "/news" gives
+			// "^GetPermissions-path:/news(\S*\s*)*$", which also matches the key for "/news/sport".
+			string pattern = "^" + string.Format(permissionsCacheKey, System.Text.RegularExpressions.Regex.Escape(path)) + "(\\S*\\s*)*$";
 			Caching.DataCache.RemoveByPattern(pattern);
 		}
 	}
