@@ -24,12 +24,12 @@ namespace Cysania.Custom
 						string propertyID = keys[i * 4];
 
 						CustomPropertyValue customPropertyValue = null;
-						int propertyIndex;
-						// A numeric ID is tried as an index first, then as a name if no property
-						// sits at that index.
-						if (int.TryParse(propertyID, out propertyIndex))
+						int customPropertyID;
+						// A numeric ID is tried as a CustomPropertyID first, then as a name if no
+						// property has that ID.
+						if (int.TryParse(propertyID, out customPropertyID))
 						{
-							customPropertyValue = customPropertyValues[propertyIndex];
+							customPropertyValue = customPropertyValues[customPropertyID];
 							if (customPropertyValue == null)
 							{
 								customPropertyValue = customPropertyValues[propertyID];
@@ -78,8 +78,8 @@ namespace Cysania.Custom
 		/// </summary>
 		public static void PrepareDataForSaving(ref string keys, ref string values, ref byte[] buf, bool binarySupported, CustomPropertyValueCollection customPropertyValues)
 		{
-			StringBuilder builder = new StringBuilder();
-			StringBuilder builder2 = new StringBuilder();
+			StringBuilder keysBuilder = new StringBuilder();
+			StringBuilder valuesBuilder = new StringBuilder();
 			MemoryStream stream = binarySupported ? new MemoryStream() : null;
 			try
 			{
@@ -103,32 +103,32 @@ namespace Cysania.Custom
 					else
 					{
 						// Get the serialized value
-						object property = value.SerializedValue;
-						if (property == null)
+						object serializedValue = value.SerializedValue;
+						if (serializedValue == null)
 						{
 							new_length = -1;
 						}
 						else
 						{
 							// If the data is a string (which it should be) or the binary serializer has been disabled, manually convert to base 64 string.
-							if (!(property is string) && !binarySupported)
+							if (!(serializedValue is string) && !binarySupported)
 							{
-								property = Convert.ToBase64String((byte[])property);
+								serializedValue = Convert.ToBase64String((byte[])serializedValue);
 							}
 
 							// If it is a string, write it to the proper builder
-							if (property is string)
+							if (serializedValue is string)
 							{
-								stringData = (string)property;
+								stringData = (string)serializedValue;
 								new_length = stringData.Length;
 								// Position is taken before appending, so it is the offset of this
 								// value in the combined string.
-								new_position = builder2.Length;
+								new_position = valuesBuilder.Length;
 							}
 							// Otherwise, we will write it to the binary memory stream
 							else
 							{
-								byte[] buffer = (byte[])property;
+								byte[] buffer = (byte[])serializedValue;
 
 								// Position and length count bytes in the binary stream, not
 								// characters.
@@ -144,14 +144,14 @@ namespace Cysania.Custom
 					// It allows us to know the original position and
 					// length, and where we need to read the string
 					// or binary value.
-					builder.Append(value.Property.CustomPropertyID + ":" + (stringData != null ? "S" : "B") + ":" +
+					keysBuilder.Append(value.Property.CustomPropertyID + ":" + (stringData != null ? "S" : "B") + ":" +
 						new_position.ToString(CultureInfo.InvariantCulture) + ":" +
 						new_length.ToString(CultureInfo.InvariantCulture) + ":");
 
 					// Now that we've decoded the information, append the string data if any
 					if (stringData != null)
 					{
-						builder2.Append(stringData);
+						valuesBuilder.Append(stringData);
 					}
 				}
 
@@ -175,8 +175,8 @@ namespace Cysania.Custom
 				}
 			}
 
-			keys = builder.ToString();
-			values = builder2.ToString();
+			keys = keysBuilder.ToString();
+			values = valuesBuilder.ToString();
 		}
 	}
 }

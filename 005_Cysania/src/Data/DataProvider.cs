@@ -129,11 +129,9 @@ namespace Cysania.Data
             permissionInfo.RoleName = Convert.ToString(dr["RoleName"]);
             permissionInfo.Path = Convert.ToString(dr["Path"]);
 
-            string propertynames = Convert.ToString(dr["PropertyNames"]);
-
             // Names are colon-separated; an empty or null column still yields one empty element,
             // not an empty array.
-            propertyNames = propertynames.Split(':');
+            propertyNames = Convert.ToString(dr["PropertyNames"]).Split(':');
             propertyValueString = Convert.ToString(dr["PropertyValuesString"]);
 
             // The binary column is fetched whenever it holds a value, even when every property is
@@ -233,9 +231,7 @@ namespace Cysania.Data
             category.Path = Convert.ToString(dr["Path"]);
             category.UpdateDate = Convert.ToDateTime(dr["UpdateDate"]);
 
-            string propertynames = Convert.ToString(dr["PropertyNames"]);
-
-            propertyNames = propertynames.Split(':');
+            propertyNames = Convert.ToString(dr["PropertyNames"]).Split(':');
             propertyValueString = Convert.ToString(dr["PropertyValuesString"]);
 
             if (!dr.IsDBNull(dr.GetOrdinal("PropertyValuesBinary")))
@@ -301,9 +297,7 @@ namespace Cysania.Data
             document.TotalViews = Convert.ToInt32(dr["TotalViews"]);
             document.TotalRatings = Convert.ToInt32(dr["TotalRatings"]);
 
-            string propertynames = Convert.ToString(dr["PropertyNames"]);
-
-            propertyNames = propertynames.Split(':');
+            propertyNames = Convert.ToString(dr["PropertyNames"]).Split(':');
             propertyValueString = Convert.ToString(dr["PropertyValuesString"]);
 
             if (!dr.IsDBNull(dr.GetOrdinal("PropertyValuesBinary")))

@@ -45,7 +45,7 @@ namespace Cysania.FileExplorer
                         // Permissions read from the section node itself (beside its fileManage
                         // element) act as defaults. A child's own permission with the same name wins
                         // over the default.
-                        Dictionary<string, ManagePermission> viewManagePermissions = this.LoadManagePermission(node);
+                        Dictionary<string, ManagePermission> defaultManagePermissions = this.LoadManagePermission(node);
                         foreach (XmlNode child in xmlNode.ChildNodes)
                         {
                             FileManage fileManage = new FileManage();
@@ -55,11 +55,11 @@ namespace Cysania.FileExplorer
                             fileManage.FilePath = child.Attributes["filesPath"].Value;
                             fileManage.UploadExtensions = child.Attributes["uploadExtensions"].Value;
                             Dictionary<string, ManagePermission> managePermission = this.LoadManagePermission(child);
-                            foreach (string k in viewManagePermissions.Keys)
+                            foreach (string k in defaultManagePermissions.Keys)
                             {
                                 if (!managePermission.ContainsKey(k))
                                 {
-                                    managePermission.Add(k, viewManagePermissions[k]);
+                                    managePermission.Add(k, defaultManagePermissions[k]);
                                 }
                             }
                             fileManage.ManagePermissions = managePermission;
@@ -81,15 +81,15 @@ namespace Cysania.FileExplorer
         private Dictionary<string, ManagePermission> LoadManagePermission(XmlNode node)
         {
             Dictionary<string, ManagePermission> managePermission = new Dictionary<string, ManagePermission>();
-            foreach (XmlNode k in node.ChildNodes)
+            foreach (XmlNode child in node.ChildNodes)
             {
-                if (k.Name.ToLower() == "filemanage")
+                if (child.Name.ToLower() == "filemanage")
                     continue;
-                foreach (XmlNode k1 in k.ChildNodes)
+                foreach (XmlNode permissionNode in child.ChildNodes)
                 {
                     ManagePermission permission = new ManagePermission();
-                    permission.PermissionName = k1.Attributes["permissionName"].Value;
-                    permission.Roles = k1.Attributes["roles"].Value.Split(',');
+                    permission.PermissionName = permissionNode.Attributes["permissionName"].Value;
+                    permission.Roles = permissionNode.Attributes["roles"].Value.Split(',');
                     managePermission.Add(permission.PermissionName, permission);
                 }
             }

@@ -280,7 +280,7 @@ namespace Cysania.FileSystem
                     // OldPath goes into the regex escaped. For "/news/" the pattern is
                     // "^(\S*\s*)/news/(\S*\s*)*$", which matches cache keys containing "/news/"
                     // after at most one space-separated token.
-                    string key = string.Concat("^(\\S*\\s*){0}(\\S*\\s*)*$".Replace("{0}", System.Text.RegularExpressions.Regex.Escape(OldPath)));
+                    string key = "^(\\S*\\s*){0}(\\S*\\s*)*$".Replace("{0}", System.Text.RegularExpressions.Regex.Escape(OldPath));
                     Cysania.Caching.DataCache.RemoveByPattern(key);
                     DocumentController.RemoveDocumentsCacheByPathPattern(OldPath);
 
@@ -311,7 +311,7 @@ namespace Cysania.FileSystem
             Cysania.Data.DataProvider.Instance().DeleteCategory(Path);
             CategoryController.RemoveCategoriesCacheByPattern(Cysania.FileSystem.Path.GetParentPath(Path));
             // OldPath equals Path unless Path was reassigned on this instance.
-            string key = string.Concat("^(\\S*\\s*){0}(\\S*\\s*)*$".Replace("{0}", System.Text.RegularExpressions.Regex.Escape(OldPath)));
+            string key = "^(\\S*\\s*){0}(\\S*\\s*)*$".Replace("{0}", System.Text.RegularExpressions.Regex.Escape(OldPath));
             Cysania.Caching.DataCache.RemoveByPattern(key);
             DocumentController.RemoveDocumentsCacheByPathPattern(OldPath);
           

@@ -410,18 +410,18 @@ namespace Cysania.FileSystem
 		{
 			if(this.Path.ToLower() != OldPath.ToLower() || this.Name.ToLower() != OldName.ToLower())
 			{
-				StringCollection cxOldPaths = this.Category.GetRelationPaths(RelationOrderBy.PrimaryToForeign, false);
-				if(cxOldPaths.Count > 0)
+				StringCollection cxRelationPaths = this.Category.GetRelationPaths(RelationOrderBy.PrimaryToForeign, false);
+				if(cxRelationPaths.Count > 0)
 				{
 					
-					foreach(string PrimaryPath in cxOldPaths)
+					foreach(string relationPath in cxRelationPaths)
 					{
-						Category cxTypeInfo = CategoryController.GetCategory(PrimaryPath + OldPath + OldName);
-						if(cxTypeInfo != null)
+						Category cxRelationCategory = CategoryController.GetCategory(relationPath + OldPath + OldName);
+						if(cxRelationCategory != null)
 						{
-							CategoryController.CreateDirectory(PrimaryPath + this.Path);
-							cxTypeInfo.Path = PrimaryPath + this.Path + this.Name;
-							cxTypeInfo.Update();
+							CategoryController.CreateDirectory(relationPath + this.Path);
+							cxRelationCategory.Path = relationPath + this.Path + this.Name;
+							cxRelationCategory.Update();
 						}
 					}
 				}
@@ -434,14 +434,14 @@ namespace Cysania.FileSystem
 		/// </summary>
 		protected void DeleteRelationDocuments()
 		{
-			StringCollection cxOldPaths = this.Category.GetRelationPaths(RelationOrderBy.PrimaryToForeign, false);
-			if(cxOldPaths.Count > 0)
+			StringCollection cxRelationPaths = this.Category.GetRelationPaths(RelationOrderBy.PrimaryToForeign, false);
+			if(cxRelationPaths.Count > 0)
 			{
-				foreach(string PrimaryPath in cxOldPaths)
+				foreach(string relationPath in cxRelationPaths)
 				{
-					Category cxTypeInfo = CategoryController.GetCategory(PrimaryPath + this.Path + this.Name);
-					if(cxTypeInfo != null)
-						cxTypeInfo.Delete();
+					Category cxRelationCategory = CategoryController.GetCategory(relationPath + this.Path + this.Name);
+					if(cxRelationCategory != null)
+						cxRelationCategory.Delete();
 				}
 			}
 		}
@@ -556,17 +556,17 @@ namespace Cysania.FileSystem
 					RateCollection cxItems = new RateCollection();
 					foreach(Rate cxItem in RateController.GetRateItems(this.Path))
 					{
-						bool exists = true;
+						bool missing = true;
 						foreach(DocumentRate cxRate in cxRates)
 						{
 							if(cxRate.RateItemID == cxItem.RateItemID)
 							{
-								exists = false;
+								missing = false;
 								break;
 							}
 						}
 
-						if(exists)
+						if(missing)
 							cxItems.Add(cxItem);			//这个项目不存在于已评测的列表中,所以,我们在这里要添加它
 					}
 

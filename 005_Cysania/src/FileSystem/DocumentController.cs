@@ -410,7 +410,7 @@ namespace Cysania.FileSystem
             #region 缓存为空则到DataProvider中查询
             if (ds == null)
             {
-                int[] typeId = new int[typeNames.Length];
+                int[] typeIDs = new int[typeNames.Length];
                 // Every name must resolve; the first unknown one throws and nothing is cached.
                 for (int i = 0; i < typeNames.Length; i++)
                 {
@@ -422,10 +422,10 @@ namespace Cysania.FileSystem
                         string message = RESXLib.ResourceManager.GetString("Type_not_found", System.Threading.Thread.CurrentThread.CurrentCulture);
                         throw new TypeNotFoundException(string.Format(message, path, typeNames[i]));
                     }
-                    typeId[i] = t.TypeID;
+                    typeIDs[i] = t.TypeID;
                 }
                 int totalCount;
-                DocumentCollection documents = DataProvider.Instance().GetDocuments(path, typeId, pageIndex, pageSize, orderBy, sortOrder, out totalCount);
+                DocumentCollection documents = DataProvider.Instance().GetDocuments(path, typeIDs, pageIndex, pageSize, orderBy, sortOrder, out totalCount);
                 ds = new DocumentSet(totalCount);
                 ds.Documents.Add(documents);
                 InsertDocumentsToCache(path, TypeNamesTotal, pageIndex, pageSize, null, orderBy, sortOrder, ds);

@@ -72,13 +72,13 @@ namespace Cysania.FileSystem
 			return stack;
 		}
 
-		public static string GetParentPath(string path, int num)
+		public static string GetParentPath(string path, int level)
 		{
 			string[] pathArray = GetParentPaths(path).ToArray();
 
-			// Index 0 is the root; returns null when num goes past the path itself.
-			if (num > pathArray.Length - 1) return null;
-			return pathArray[num];
+			// Index 0 is the root; returns null when level goes past the path itself.
+			if (level > pathArray.Length - 1) return null;
+			return pathArray[level];
 		}
 	}
 }

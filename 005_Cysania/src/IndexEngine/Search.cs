@@ -95,9 +95,9 @@ namespace Cysania.IndexEngine
         /// <summary>
         /// 搜索Document,返回DocumentSet集合
         /// </summary>
-        public static DocumentSet SearchDocuments(string indexFilePath, int pageIndex, int pageSize, Query query, string sortBy, bool reverse)
+        public static DocumentSet SearchDocuments(string indexCategoryPath, int pageIndex, int pageSize, Query query, string sortBy, bool reverse)
         {
-            IndexSearcher indexSearcher = new IndexSearcher(IndexManager.GetIndexFilePath(indexFilePath));
+            IndexSearcher indexSearcher = new IndexSearcher(IndexManager.GetIndexFilePath(indexCategoryPath));
 
             Hits hits;
             try

@@ -11,7 +11,7 @@ namespace Cysania.Polls
 		/// <summary>
 		/// Poll items are cached per document ID.
 		/// </summary>
-		private const string _RateItemsCacheKey = "pollItems-documentID:{0}";
+		private const string _PollItemsCacheKey = "pollItems-documentID:{0}";
 
 		public Poll()
 		{
@@ -53,7 +53,7 @@ namespace Cysania.Polls
 		/// <summary>Gets the Poll item collection</summary>
 		public PollItemCollection GetPollItems()
 		{
-			string Key = string.Format(_RateItemsCacheKey, DocumentID.ToString());
+			string Key = string.Format(_PollItemsCacheKey, DocumentID.ToString());
 
 			PollItemCollection pollItems = null;
 			pollItems = (PollItemCollection)DataCache.GetItem(Key);
@@ -109,7 +109,7 @@ namespace Cysania.Polls
 
 		internal void RemovePollItemsCache()
 		{
-			string Key = string.Format(_RateItemsCacheKey, DocumentID.ToString());
+			string Key = string.Format(_PollItemsCacheKey, DocumentID.ToString());
 			DataCache.Remove(Key);
 		}
 	}

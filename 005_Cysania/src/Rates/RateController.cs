@@ -16,7 +16,7 @@ namespace Cysania.Rates
         /// The path is formatted into the regex escaped. The trailing group also matches
         /// descendant paths, so clearing "/a" clears "/ab" too.
         /// </summary>
-        private const string _RemoveDocumentsCacheByPathPattern = "^rateItems-path:{0}(\\S*\\s*)*$";
+        private const string _RemoveRateItemsCacheByPathPattern = "^rateItems-path:{0}(\\S*\\s*)*$";
 
         public static RateCollection GetRateItems(string path)
         {
@@ -141,7 +141,7 @@ namespace Cysania.Rates
 
         internal static void RemoveCacheByPattern(string path)
         {
-            string pattern = string.Format(_RemoveDocumentsCacheByPathPattern, System.Text.RegularExpressions.Regex.Escape(path));
+            string pattern = string.Format(_RemoveRateItemsCacheByPathPattern, System.Text.RegularExpressions.Regex.Escape(path));
             DataCache.RemoveByPattern(pattern);
         }
 

@@ -71,7 +71,7 @@ namespace Cysania.Utilities
                 finally
                 {
                     if (ms != null)
-                        ((IDisposable)ms).Dispose();
+                        ms.Dispose();
                 }
             }
             return ret;

@@ -22,8 +22,8 @@ namespace Cysania.Custom.CustomPropertyControl
         /// </summary>
         public Control Constructor(XmlNode node, string value)
         {
-            XmlNode cssNode = node.FirstChild;
-            XmlNode labelNode = cssNode.ChildNodes[0];
+            XmlNode controlNode = node.FirstChild;
+            XmlNode labelNode = controlNode.ChildNodes[0];
 
             string labelText = labelNode.Attributes["text"].Value;
 

@@ -14,11 +14,11 @@ namespace Cysania.Custom.CustomPropertyControl
             // This relies on Constructor's child order: literal at 0, text box at 1. Text that
             // does not parse under the current culture gives 0, because TryParse sets number to
             // zero on failure.
-            TextBox prec = (TextBox)control.Controls[1];
-            if (prec == null)
+            TextBox tb = (TextBox)control.Controls[1];
+            if (tb == null)
                 return double.NaN;
             double number;
-            double.TryParse(prec.Text, out number);
+            double.TryParse(tb.Text, out number);
             return number;
         }
 

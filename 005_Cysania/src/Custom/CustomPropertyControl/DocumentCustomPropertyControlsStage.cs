@@ -128,30 +128,30 @@ namespace Cysania.Custom.CustomPropertyControl
                 
                 // The editors are gathered into a list and stay on the page, so a later render or
                 // read still finds them.
-                System.Collections.Generic.List<Control> temp = new System.Collections.Generic.List<Control>();
+                System.Collections.Generic.List<Control> editors = new System.Collections.Generic.List<Control>();
                 Control[] controls = new Control[this.Controls.Count];
                 this.Controls.CopyTo(controls, 0);
-                foreach (Control obj in controls)
+                foreach (Control control in controls)
                 {
-                    if (obj.ID != null && obj.ID.StartsWith("propertyColumn-") && obj is PlaceHolder)
+                    if (control.ID != null && control.ID.StartsWith("propertyColumn-") && control is PlaceHolder)
                     {
-                        Control[] subControls = new Control[obj.Controls[1].Controls.Count];
-                        obj.Controls[1].Controls.CopyTo(subControls, 0);
+                        Control[] subControls = new Control[control.Controls[1].Controls.Count];
+                        control.Controls[1].Controls.CopyTo(subControls, 0);
                         for(int i=0;i<subControls.Length;i++)
                         {
-                            temp.Add(subControls[i]);
+                            editors.Add(subControls[i]);
                         }
                     }
                     else
                     {
-                        temp.Add(obj);
+                        editors.Add(control);
                     }
 
                     
                 }
                 
                 
-                foreach (Control item in temp)
+                foreach (Control item in editors)
                 {
 
                     CustomPropertyControlCollection propertyControls = GetCustomPropertyControls();

@@ -20,10 +20,10 @@ namespace Cysania.Framework.Jobs
 
         public Object Create(Object parent, Object configContext, XmlNode section)
         {
-            JobsConfiguration newWebJob = new JobsConfiguration();
-            newWebJob.LoadValuesFromConfigurationXml(section);
+            JobsConfiguration config = new JobsConfiguration();
+            config.LoadValuesFromConfigurationXml(section);
 
-            return newWebJob;
+            return config;
         }
 
         public int Minutes

@@ -1,8 +1,3 @@
-#region
-
-
-#endregion
-
 namespace Cysania.Security.Permissions
 {
 	/// <summary>

@@ -26,7 +26,7 @@ namespace Cysania.Security.Permissions
 
 		public void Add(PermissionInfo permissionInfo )
 		{
-			int num;
+			int index;
 			if (permissionInfo == null)
 			{
 				throw new ArgumentNullException("permissionInfo");
@@ -37,14 +37,14 @@ namespace Cysania.Security.Permissions
 			}
 			// The value goes in first to get its index. If the key insert then fails (duplicate or
 			// null role name), the value is taken back out before rethrowing.
-			num = _Values.Add(permissionInfo);
+			index = _Values.Add(permissionInfo);
 			try
 			{
-				_Indices.Add(permissionInfo.RoleName, num);
+				_Indices.Add(permissionInfo.RoleName, index);
 			}
 			catch
 			{
-				_Values.RemoveAt(num);
+				_Values.RemoveAt(index);
 				throw;
 			}
 		}
@@ -57,7 +57,7 @@ namespace Cysania.Security.Permissions
 
 		public void Remove(string roleName)
 		{
-			object obj2;
+			object oIndex;
 			int index;
 			ArrayList list;
 			IDictionaryEnumerator enumerator;
@@ -66,10 +66,10 @@ namespace Cysania.Security.Permissions
 				throw new NotSupportedException();
 			}
 			// An unknown role is ignored without error.
-			obj2 = _Indices[roleName];
-			if ((obj2 != null) && (obj2 is int))
+			oIndex = _Indices[roleName];
+			if ((oIndex != null) && (oIndex is int))
 			{
-				index = (int)obj2;
+				index = (int)oIndex;
 				if (index < _Values.Count)
 				{
 					_Values.RemoveAt(index);
@@ -81,15 +81,15 @@ namespace Cysania.Security.Permissions
 					enumerator = _Indices.GetEnumerator();
                     while (enumerator.MoveNext())
                     {
-                        DictionaryEntry entry1 = (DictionaryEntry)enumerator.Current;
-                        if (((int)entry1.Value) > index)
+                        DictionaryEntry entry = (DictionaryEntry)enumerator.Current;
+                        if (((int)entry.Value) > index)
                         {
-                            list.Add(entry1.Key);
+                            list.Add(entry.Key);
                         }
                     }
-                    foreach (string text1 in list)
+                    foreach (string key in list)
                     {
-                        _Indices[text1] = ((int)_Indices[text1]) - 1;
+                        _Indices[key] = ((int)_Indices[key]) - 1;
                     }
                 }
 			}
@@ -115,17 +115,17 @@ namespace Cysania.Security.Permissions
 			get
 			{
 				// An unknown role returns null rather than throwing.
-				object obj2 = _Indices[roleName];
-				if ((obj2 == null) || (obj2 is int) == false)
+				object oIndex = _Indices[roleName];
+				if ((oIndex == null) || (oIndex is int) == false)
 				{
 					return null;
 				}
-				int num = (int)obj2;
-				if (num >= _Values.Count)
+				int index = (int)oIndex;
+				if (index >= _Values.Count)
 				{
 					return null;
 				}
-				return (PermissionInfo)_Values[num];
+				return (PermissionInfo)_Values[index];
 			}
 		}
 

@@ -90,11 +90,9 @@ namespace Cysania.Security.Permissions
         /// <param name="permissionName">权限名称</param>
         public AccessControlEntry AccessCheck(string permissionName)
         {
-            AccessControlEntry access = AccessControlEntry.NotSet;
             // Throws if the property is null or if its text is not the name or number of an
-            // AccessControlEntry. The initial NotSet is always overwritten.
-            access = (AccessControlEntry)Enum.Parse(typeof(AccessControlEntry), GetPropertyValue(permissionName).ToString());
-            return access;
+            // AccessControlEntry.
+            return (AccessControlEntry)Enum.Parse(typeof(AccessControlEntry), GetPropertyValue(permissionName).ToString());
         }
 
         /// <summary>

@@ -94,8 +94,8 @@ namespace Cysania.Custom.CustomPropertyControl.Config
 			if (_ReadOnly)
 				throw new NotSupportedException();
 			// Removing a name that is not present does nothing.
-			ConfigControl cs = (ConfigControl)_Controls[name];
-			if (cs != null)
+			ConfigControl record = (ConfigControl)_Controls[name];
+			if (record != null)
 				_Controls.Remove(name);
 		}
 

@@ -24,9 +24,9 @@ namespace Cysania.Custom.CustomPropertyControl.Config
 
 			// A new configuration object is built each time the section is read, starting empty;
 			// add, remove and clear are applied in the order they appear.
-			CustomPropertyControl.ControlConfiguration obj = new CustomPropertyControl.ControlConfiguration();
-			obj.LoadValuesFromConfigurationXml(section);
-			return obj;
+			CustomPropertyControl.ControlConfiguration configuration = new CustomPropertyControl.ControlConfiguration();
+			configuration.LoadValuesFromConfigurationXml(section);
+			return configuration;
 		}
 	}
 }
