@@ -144,24 +144,24 @@ namespace Cysania.Data
 				cmd.Parameters.Add(retParam);
 
 				// Output参数 @documentID uniqueidentifier
-				SqlParameter returnComputeResult = new SqlParameter("@DocumentID", SqlDbType.UniqueIdentifier);
-				returnComputeResult.Direction = ParameterDirection.Output;
-				cmd.Parameters.Add(returnComputeResult);
+				SqlParameter parameterDocumentID = new SqlParameter("@DocumentID", SqlDbType.UniqueIdentifier);
+				parameterDocumentID.Direction = ParameterDirection.Output;
+				cmd.Parameters.Add(parameterDocumentID);
 
 				cmd.Connection.Open();
 				cmd.ExecuteNonQuery();
 
-				int scalarValue = GetReturnValue(cmd);
+				int errorCode = GetReturnValue(cmd);
 				
 				// A stored-procedure return value of 1 means the parent folder path does not
 				// exist. When no integer return value is read back, GetReturnValue yields -1, so
 				// that case and an explicit -1 from the procedure both surface as the generic
 				// error below.
-				if (scalarValue == 1)
+				if (errorCode == 1)
 				{
 					throw new Exception(string.Format("错误提示：非法创建文档，因为不存在上级栏目路径 {0}。", document.Path));
 				}
-				if (scalarValue == -1)
+				if (errorCode == -1)
 				{
 					throw new Exception( string.Format( "错误提示：创建文档时发生未知错误；" ) );
 				}
@@ -230,19 +230,19 @@ namespace Cysania.Data
 				cmd.Connection.Open();
 				cmd.ExecuteNonQuery();
 
-				int scalarValue = GetReturnValue(cmd);
+				int errorCode = GetReturnValue(cmd);
 
 				// For updates, 1 means the parent path is missing, 2 means the user name does not
 				// exist, and -1 covers both an explicit failure and an absent return value.
-				if (scalarValue == 1)
+				if (errorCode == 1)
 				{
 					throw new Exception(string.Format("错误提示：更新文档未成功，因为不存在上级栏目路径 {0}。", document.Path));
 				}
-				if (scalarValue == 2)
+				if (errorCode == 2)
 				{
 					throw new Exception(string.Format("错误提示：文档的用户名 {0} 不存在。", document.UserName));
 				}
-				if (scalarValue == -1)
+				if (errorCode == -1)
 				{
 					throw new Exception( string.Format( "错误提示：更新文档时发生未知错误；" ) );
 				}
@@ -284,17 +284,17 @@ namespace Cysania.Data
 				cmd.Connection.Open();
 				cmd.ExecuteNonQuery();
 
-				int scalarValue = GetReturnValue(cmd);
+				int errorCode = GetReturnValue(cmd);
 
-				if (scalarValue == 1)
+				if (errorCode == 1)
 				{
 					throw new Exception(string.Format("错误提示：更新文档未成功，因为不存在上级栏目路径 {0}。", path));
 				}
-				if (scalarValue == 2)
+				if (errorCode == 2)
 				{
 					throw new Exception(string.Format("错误提示：文档的用户名 {0} 不存在。", userName ));
 				}
-				if (scalarValue == -1)
+				if (errorCode == -1)
 				{
 					throw new Exception( string.Format( "错误提示：更新文档时发生未知错误；" ) );
 				}
@@ -364,7 +364,7 @@ namespace Cysania.Data
 				{
 					while ( reader.Read() )
 					{
-						Document document = PopulateDocumentFromIDataReader( reader ) as Document;
+						Document document = PopulateDocumentFromIDataReader( reader );
 						documents.Add( document );
 					}
 					reader.Close();
@@ -418,7 +418,7 @@ namespace Cysania.Data
 					//存入分页信息
 					while ( reader.Read() )
 					{
-						Document document = PopulateDocumentFromIDataReader( reader ) as Document;
+						Document document = PopulateDocumentFromIDataReader( reader );
 						documents.Add( document );
 					}
 					// The return value of a stored procedure is only populated after the reader is
@@ -496,7 +496,7 @@ namespace Cysania.Data
 					//存入分页信息
 					while ( reader.Read() )
 					{
-						Document document = PopulateDocumentFromIDataReader( reader ) as Document;
+						Document document = PopulateDocumentFromIDataReader( reader );
 						documents.Add( document );
 					}
 					// The reader must close first so the procedure's return value, used as the
@@ -564,7 +564,7 @@ namespace Cysania.Data
 
 					while ( reader.Read() )
 					{
-						Document document = PopulateDocumentFromIDataReader( reader ) as Document;
+						Document document = PopulateDocumentFromIDataReader( reader );
 						documents.Add( document );
 					}
 					// Output parameters are only filled once the reader is closed, so this Close

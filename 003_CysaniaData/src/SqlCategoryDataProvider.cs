@@ -18,7 +18,7 @@ namespace Cysania.Data{
 		/// Loaded once per provider instance, when the field is initialized before the constructor
 		/// body runs.
 		/// </summary>
-		private ProviderConfiguration _providerConfiguration = (ProviderConfiguration)ProviderConfiguration.GetProviderConfiguration(providerType);
+		private ProviderConfiguration _providerConfiguration = ProviderConfiguration.GetProviderConfiguration(providerType);
 		
 		private string _connectionString;
 		private string _databaseOwner;
