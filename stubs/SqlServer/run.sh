@@ -43,7 +43,7 @@ for i in $(seq 60); do mariadb-admin --socket="$SOCK" -u root ping > /dev/null 2
 mariadb-admin --socket="$SOCK" -u root ping > /dev/null
 
 $SQL -e "DROP DATABASE IF EXISTS cysania; CREATE DATABASE cysania CHARACTER SET utf8mb4;"
-if [ -f "$ROOT/002_CysaniaData/sql/cysania.sql" ]; then $SQL cysania < "$ROOT/002_CysaniaData/sql/cysania.sql"; fi
+if [ -f "$ROOT/CysaniaData/sql/cysania.sql" ]; then $SQL cysania < "$ROOT/CysaniaData/sql/cysania.sql"; fi
 $SQL cysania < "$HERE/aspnet.sql"
 
 DLL="$HERE/bin/Release/net10.0/SqlServer.dll"
