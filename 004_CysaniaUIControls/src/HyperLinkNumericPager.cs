@@ -170,7 +170,7 @@ namespace Cysania.UI.Controls
             else
             {
                 // The window is centred on the current page; with 5 buttons at index 6 that gives
-                // pages 4 to 8 (indices 4 to 8).
+                // pages 5 to 9 (indices 4 to 8).
                 int start = PageIndex - (PageButtonCount / 2);
                 int end = PageIndex + PageButtonCount - (PageButtonCount / 2);
 
@@ -244,26 +244,26 @@ namespace Cysania.UI.Controls
         private void AddPreviousNextLinks()
         {
 			//	上一页符.
-			int firstPage=1;
+			int previousPage=1;
 			// Link targets are page numbers starting at 1: PageIndex is the previous page's
 			// number, and PageIndex + 2 is the next one.
 			if (PageIndex < 2)
-				firstPage = 1;
+				previousPage = 1;
 			else
-				firstPage = PageIndex;
+				previousPage = PageIndex;
 
 			previousLink = new HyperLink();
             previousLink.ID = "Prev";
             previousLink.Text = "< 上一页";
-            previousLink.NavigateUrl = CreatePagerURL(firstPage);
+            previousLink.NavigateUrl = CreatePagerURL(previousPage);
             this.Controls.Add(previousLink);
 
 			//	下一页符.
-			int lastPage = PageIndex + 2;
+			int nextPage = PageIndex + 2;
             nextLink = new HyperLink();
             nextLink.ID = "Next";
             nextLink.Text = "下一页 >";
-            nextLink.NavigateUrl = CreatePagerURL(lastPage);
+            nextLink.NavigateUrl = CreatePagerURL(nextPage);
             this.Controls.Add(nextLink);
         }
 
@@ -293,19 +293,19 @@ namespace Cysania.UI.Controls
 		/// <summary>
 		/// 根据当前的URL和查询条件，生成控件超链接URL
 		/// </summary>
-        protected virtual string CreatePagerURL(int pageIndex)
+        protected virtual string CreatePagerURL(int pageNumber)
         {
 			// A set pattern wins; {0} receives the page number, starting at 1.
 			if(!string.IsNullOrEmpty(UrlPattern))
-				return string.Format(UrlPattern,pageIndex);
+				return string.Format(UrlPattern,pageNumber);
 			if(context.CurrentUri.AbsoluteUri.IndexOf("?")==-1)
 			{
-				return context.CurrentUri.AbsoluteUri.ToString() + "?PageIndex="+pageIndex;
+				return context.CurrentUri.AbsoluteUri + "?PageIndex="+pageNumber;
 			}
 			if(context.CurrentUri.AbsoluteUri.IndexOf("PageIndex=", StringComparison.OrdinalIgnoreCase)==-1)
-				return context.CurrentUri.AbsoluteUri.ToString() + "&PageIndex="+pageIndex;
+				return context.CurrentUri.AbsoluteUri + "&PageIndex="+pageNumber;
 			// Replaces an existing PageIndex value in the current URL with the new page number.
-			return Regex.Replace(context.CurrentUri.AbsoluteUri.ToString(),@"PageIndex=(\d+\.?\d*|\.\d+)","PageIndex="+pageIndex, RegexOptions.IgnoreCase);
+			return Regex.Replace(context.CurrentUri.AbsoluteUri,@"PageIndex=(\d+\.?\d*|\.\d+)","PageIndex="+pageNumber, RegexOptions.IgnoreCase);
         }
 
 		/// <summary>
@@ -453,10 +453,10 @@ namespace Cysania.UI.Controls
         {
             get
             {
-                int i = Convert.ToInt32(this.ViewState["PageButtonCount"]);
+                int count = Convert.ToInt32(this.ViewState["PageButtonCount"]);
                 // Only a missing value falls back to 5; a stored 0 is returned as it is.
-                if (this.ViewState["PageButtonCount"] == null) i = 5;
-                return i;
+                if (this.ViewState["PageButtonCount"] == null) count = 5;
+                return count;
             }
             set
             {

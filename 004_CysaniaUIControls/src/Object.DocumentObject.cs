@@ -56,7 +56,7 @@ namespace Cysania.UI.Controls
 			get
 			{
 				object index = ViewState ["PageNum"];
-				int num;
+				int pageNum;
 				if(index != null)
 				{
 					// A ViewState value is parsed without a check; an unparsable query-string
@@ -68,8 +68,8 @@ namespace Cysania.UI.Controls
 					index = Context.Request.QueryString ["PageNum"];
 					if(index != null)
 					{
-						int.TryParse(index.ToString(), out num);
-						return num;
+						int.TryParse(index.ToString(), out pageNum);
+						return pageNum;
 					}
 				}
 				return 0;

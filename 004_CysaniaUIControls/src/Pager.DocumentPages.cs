@@ -19,9 +19,9 @@ namespace Cysania.UI.Controls
 			get
 			{
 				// Counts the document plus its sub-pages; 0 until CreateChildControls binds.
-				object temp = this.ViewState ["Count"];
-				if (temp != null)
-					return (int)temp;
+				object count = this.ViewState ["Count"];
+				if (count != null)
+					return (int)count;
 				return 0;
 			}
 		}

@@ -115,10 +115,10 @@ namespace Cysania.UI.Controls
 		{
 			get
 			{
-				object temp = this.ViewState ["ParentLevelsNonDisplayed"];
-				if(temp != null)
+				object levels = this.ViewState ["ParentLevelsNonDisplayed"];
+				if(levels != null)
 				{
-					return (int)temp;
+					return (int)levels;
 				}
 				return 0;
 			}
