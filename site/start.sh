@@ -31,7 +31,7 @@ rm -rf "$SITE/cysania_searchIndexFile"
 cd "$ROOT"
 dotnet build Cysania.slnx
 mkdir -p "$SITE/bin" "$RUN"
-for p in CysaniaData CysaniaUIControls 006_CysaniaAds; do cp "$p"/bin/Debug/net48/*.dll "$SITE/bin/"; done
+for p in CysaniaData CysaniaUIControls CysaniaAds; do cp "$p"/bin/Debug/net48/*.dll "$SITE/bin/"; done
 bash stubs/SqlServer/run.sh 14330 .run/site-db
 
 MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:9000 \
